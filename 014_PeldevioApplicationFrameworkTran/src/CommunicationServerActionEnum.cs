@@ -1,0 +1,11 @@
+namespace Peldevio.ApplicationFramework.Transfer
+{
+    /// <summary>
+    /// starts and stops the communication server
+    /// </summary>
+    public enum CommunicationServerActionEnum
+    {
+        StartCommunicationServer,
+        StopCommunicationServer,
+    }
+}
