@@ -82,7 +82,7 @@ namespace ImportXML
                 DirectoryInfo dir = new DirectoryInfo(resource_dir);
                 foreach (FileInfo fileinfo in dir.GetFiles())
                 {
-                    BinaryItemsPath.Add(resource_dir + "\\" + fileinfo.ToString());
+                    BinaryItemsPath.Add(resource_dir + "\\" + fileinfo.Name);
                     BinaryTotalCount++;
                     ProgressTotalCount++;
                 }
