@@ -60,10 +60,11 @@ namespace YC4Helper
                     //判断是否存在此帮助文档
                     try
                     {
-                        // RelativeOrAbsolute lets a topic link to a local page or a web address.
+                        // A topic links to a web address or to a local page, which is resolved
+                        // against the working folder that Helper/HelpDoc.xml is read from.
                         // Navigation errors are swallowed, so a bad link leaves the pane
                         // unchanged.
-                        Content_WebBrowser.Navigate(new Uri(item.LinkUrl, UriKind.RelativeOrAbsolute));
+                        Content_WebBrowser.Navigate(new Uri(new Uri(Environment.CurrentDirectory + "/"), item.LinkUrl));
                     }
                     catch (Exception)
                     {
