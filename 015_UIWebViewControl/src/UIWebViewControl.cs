@@ -316,7 +316,7 @@ namespace UIWebViewControl
             }
 
             //check to see if it's a valid Uri (e.g. "google.com" would be invalid)
-            if (Uri.IsWellFormedUriString(url, UriKind.Absolute) == false)
+            if (Uri.IsWellFormedUriString(loadUrl, UriKind.Absolute) == false)
             {
                 loadUrl = "http://" + loadUrl;
             }
@@ -668,6 +668,8 @@ namespace UIWebViewControl
                 // Clears the shared flag before the view is released, so event handlers stop
                 // forwarding callbacks.
                 initializedWebkit = false;
+                // Only a COM engine has a runtime wrapper to release.
+                if (Marshal.IsComObject(webkitView))
                     Marshal.FinalReleaseComObject(webkitView);
 
                 //	Unregister WebKit DLL
