@@ -83,8 +83,9 @@ namespace Peldevio.ApplicationFramework.Interop.OPCDriverManager
             ShowModalInternal(driverUntPtr);
 
             // Drops this wrapper's reference to the driver after the dialog, leaving the caller's
-            // object released for later use.
-            Marshal.ReleaseComObject(m_Driver);
+            // object released for later use. Only a COM driver has a runtime wrapper to release.
+            if (Marshal.IsComObject(m_Driver))
+                Marshal.ReleaseComObject(m_Driver);
 
             // Paired with the CoInitialize above; an exception in between skips both releases and
             // this call.
