@@ -11,6 +11,12 @@ namespace CommunicationServer.Interfaces
         string Name { get; }
     }
 
+    /// <summary>A file carried in memory, such as one received from a terminal.</summary>
+    public interface ITransferMemoryStreamFile : ITransferObject
+    {
+        System.IO.MemoryStream FileInMemory { get; }
+    }
+
     /// <summary>A connection that sends transfer objects and reports what arrives.</summary>
     public interface ITransferServerService
     {
@@ -34,6 +40,17 @@ namespace CommunicationServer.Interfaces.Events
         }
 
         public ITransferObject transferObject { get; private set; }
+    }
+
+    /// <summary>Something received, such as the text of a UDP reply.</summary>
+    public class ObjectEventArgs : EventArgs
+    {
+        public ObjectEventArgs(object value)
+        {
+            Object = value;
+        }
+
+        public object Object { get; private set; }
     }
 
     /// <summary>A failure of the connection.</summary>

@@ -14,7 +14,7 @@ namespace Peldevio.ApplicationFramework.Transfer.Wizards.ProjectTransfer.Views
 	/// Base of the transfer window's views. InitializeView resets the shared buttons, then each
 	/// view turns on its own in SetUpControls.
 	/// </summary>
-	public abstract class TransferViewBase : ITransferView
+	public abstract class TransferViewBase : ITransferView, IDisposable
 	{
 		protected ProjectTransferWindow m_ProjectTransferWindow;
 
