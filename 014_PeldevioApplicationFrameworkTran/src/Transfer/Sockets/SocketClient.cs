@@ -69,6 +69,9 @@ namespace Peldevio.ApplicationFramework.Transfer
                 m_Client = client;
                 m_Stream = client.GetStream();
                 Thread reader = new Thread(() => ReadMessages(client, m_Stream)) { IsBackground = true, Name = "SocketClient" };
+                // Replies are handled on this thread, and a download may then ask the user which files to keep
+                // (a WPF dialog, which needs a single-threaded apartment).
+                reader.SetApartmentState(ApartmentState.STA);
                 reader.Start();
             }
             catch (Exception e)
