@@ -344,7 +344,7 @@ namespace ImageToPDFLib
                                 if (c == 0 && r == 0)
                                 {
                                     // fill the complete page with background color
-                                    XBrush backgroundColorBrush = new System.Drawing.SolidBrush(param.BackgroundColor);
+                                    XBrush backgroundColorBrush = new XSolidBrush(XColor.FromArgb(param.BackgroundColor.ToArgb()));
 
                                     graphics.DrawRectangle(backgroundColorBrush, 0, 0, page.Width, page.Height);
                                 }
@@ -410,12 +410,12 @@ namespace ImageToPDFLib
                                         tempFile = PathHelper.GetTempFileImageFileName(".jpg");
                                         ImageUtilities.SaveJpeg(tempFile, newImage, param.JpegQuality);
                                         rawImage = System.Drawing.Image.FromFile(tempFile);
-                                        xImage = XImage.FromGdiPlusImage(rawImage);
+                                        xImage = XImage.FromFile(tempFile);
                                     }
                                     else
                                     {
                                         Console.WriteLine("\n");
-                                        xImage = XImage.FromGdiPlusImage(newImage);
+                                        xImage = XImage.FromStream(ImageUtilities.ToPngStream(newImage));
                                     }
                                 }
                                 else
@@ -430,18 +430,18 @@ namespace ImageToPDFLib
                                         tempFile = PathHelper.GetTempFileImageFileName(".jpg");
                                         ImageUtilities.SaveJpeg(tempFile, image, param.JpegQuality);
                                         rawImage = System.Drawing.Image.FromFile(tempFile);
-                                        xImage = XImage.FromGdiPlusImage(rawImage);
+                                        xImage = XImage.FromFile(tempFile);
                                     }
                                     else
                                     {
-                                        xImage = XImage.FromGdiPlusImage(image);
+                                        xImage = XImage.FromStream(ImageUtilities.ToPngStream(image));
                                     }
                                 }
 
 
                                 if (param.ShowHelpGrid)
                                 {
-                                    graphics.DrawRectangle(System.Drawing.Pens.LightGray, box);
+                                    graphics.DrawRectangle(XPens.LightGray, box);
                                 }
                                 
                                 prog2 = prog2 + (int)progressBarValueIncrementPerTask;
@@ -458,11 +458,11 @@ namespace ImageToPDFLib
                                 // computed from the same resolution.
                                 if (param.PageSizeIsImageSize && !param.AdjustDpi)
                                 {
-                                    graphics.DrawImage(xImage, new System.Drawing.PointF(0, 0));
+                                    graphics.DrawImage(xImage, new XPoint(0, 0));
                                 }
                                 else
                                 {
-                                    graphics.DrawImage(xImage, drawing);
+                                    graphics.DrawImage(xImage, new XRect(drawing.X, drawing.Y, drawing.Width, drawing.Height));
                                 }
 
                                 if (param.CreateBookmarks)

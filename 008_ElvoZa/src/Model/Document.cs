@@ -1,6 +1,6 @@
 using ElvoZa.DI;
 using ElvoZa.Service;
-using ElvoZa.ViewModel;
+using ImageToPDFLib.ViewModel;
 using iTextSharp.text.pdf;
 using Ninject;
 using Ninject.Parameters;

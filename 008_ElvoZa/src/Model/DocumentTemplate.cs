@@ -1,4 +1,4 @@
-using ElvoZa.ViewModel;
+using ImageToPDFLib.ViewModel;
 using System;
 using System.Xml.Serialization;
 

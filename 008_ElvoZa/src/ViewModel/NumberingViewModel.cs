@@ -5,7 +5,8 @@ using System.Windows.Media;
 using System.Xml.Serialization;
 using ElvoZa.Model;
 using ElvoZa.Properties;
-using RennoVo.Logging;
+using ImageToPDFLib;
+using ImageToPDFLib.ViewModel;
 using WatermarkCreator.Model;
 
 namespace ElvoZa.ViewModel

@@ -17,7 +17,7 @@ using PdfSharp.Pdf.Security;
 using Document = iTextSharp.text.Document;
 using PdfCopy = iTextSharp.text.pdf.PdfCopy;
 using PdfReader = iTextSharp.text.pdf.PdfReader;
-using PRAcroForm = iTextSharp.text.pdf.PRAcroForm;
+using PRAcroForm = iTextSharp.text.pdf.PrAcroForm;
 using SimpleBookmark = iTextSharp.text.pdf.SimpleBookmark;
 
 namespace ImageToPDFLib.Misc
@@ -52,7 +52,7 @@ namespace ImageToPDFLib.Misc
 
             //X-Pdf specific
             XPdfFontOptions options = new XPdfFontOptions(PdfFontEmbedding.Automatic);
-            XFont numberingFontX = new XFont(numberingFont, options);
+            XFont numberingFontX = new XFont(numberingFont.Name, numberingFont.Size, (XFontStyleEx)numberingFont.Style, options);
             XStringFormat numberingStringXFormat = new XStringFormat();
             numberingStringXFormat.Alignment = XStringAlignment.Center;
             numberingStringXFormat.LineAlignment = XLineAlignment.Far;
@@ -99,7 +99,7 @@ namespace ImageToPDFLib.Misc
                         // The re-encoded file is loaded back so the PDF embeds the image at the
                         // chosen quality instead of the original bytes.
                         localImage = Image.FromFile(temporaryJpegFilename);
-                        var image = XImage.FromGdiPlusImage(localImage);
+                        var image = XImage.FromFile(temporaryJpegFilename);
                         // The image is fitted to the page by comparing aspect ratios. For example,
                         // on a 595 x 842 point page (ratio 0.707), a 4000 x 3000 pixel image
                         // (ratio 1.333) is wider, so the width stays 595 and the height becomes
@@ -218,7 +218,7 @@ namespace ImageToPDFLib.Misc
         /// </summary>
         /// <param name="mimeType"></param>
         /// <returns></returns>
-        private static ImageCodecInfo GetEncoderInfo(String mimeType)
+        public static ImageCodecInfo GetEncoderInfo(String mimeType)
         {
             // Returns the first installed encoder whose MIME type matches exactly, or null when
             // none does.
@@ -407,7 +407,7 @@ namespace ImageToPDFLib.Misc
                     using (
                         TextReader tw = new StreamReader(tempTocFilename))
                     {
-                        writer.Outlines = SimpleBookmark.ImportFromXML(tw);
+                        writer.Outlines = SimpleBookmark.ImportFromXml(tw);
                     }
                 }
             }

@@ -67,7 +67,7 @@ namespace DaldaLia.Util
 
             iTextSharp.text.Document doc = new iTextSharp.text.Document(reader.GetPageSizeWithRotation(1));
             iTextSharp.text.pdf.PdfWriter writer = iTextSharp.text.pdf.PdfWriter.GetInstance(doc, new FileStream(tempFile, FileMode.Create));
-            writer.SetPdfVersion(iTextSharp.text.pdf.PdfWriter.PDF_VERSION_1_4);
+            writer.SetPdfVersion(iTextSharp.text.pdf.PdfWriter.PdfVersion14);
             doc.Open();
 
             iTextSharp.text.pdf.PdfContentByte ctb = writer.DirectContent;

@@ -1,6 +1,6 @@
 using System.ComponentModel;
 
-namespace ElvoZa.ViewModel
+namespace ImageToPDFLib.ViewModel
 {
     public class BaseViewModel : INotifyPropertyChanged
     {

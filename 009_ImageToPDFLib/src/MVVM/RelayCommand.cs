@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Windows.Input;
 
-namespace ElvoZa.MVVM
+namespace ImageToPDFLib.MVVM
 {
     /// <summary>
     /// ICommand that forwards to delegates; with no predicate the command is always executable.

@@ -1,4 +1,4 @@
-namespace RennoVo.Logging
+namespace ImageToPDFLib
 {
     /// <summary>
     /// Utility class wrapping the NLog logger of this library
@@ -70,16 +70,5 @@ namespace RennoVo.Logging
         /// the path and file name of logfile
         /// </summary>
         private string logFile;
-    }
-
-    /// <summary>
-    /// Enum of available log types
-    /// </summary>
-    public enum LogType
-    {
-        /// <summary>
-        /// Log defaults to DEBUG when no level is given.
-        /// </summary>
-        WARN, ERROR, INFO, DEBUG
     }
 }
