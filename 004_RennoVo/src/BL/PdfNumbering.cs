@@ -381,10 +381,10 @@ namespace RennoVo.BL
                 fontStyle += iTextSharp.text.Font.UNDERLINE;
             }
 
-            iTextSharp.text.Color underlyingFontColor;
+            iTextSharp.text.BaseColor underlyingFontColor;
             // Only R, G and B are copied. The alpha of the WPF colour is dropped, so translucent
             // colours print opaque.
-            underlyingFontColor = new iTextSharp.text.Color(formattedText.ForegroundColor.R, formattedText.ForegroundColor.G, formattedText.ForegroundColor.B);
+            underlyingFontColor = new iTextSharp.text.BaseColor(formattedText.ForegroundColor.R, formattedText.ForegroundColor.G, formattedText.ForegroundColor.B);
 
             iTextSharp.text.Font result;
             // Registering the system font folders lets GetFont resolve installed family names. It
@@ -500,8 +500,8 @@ namespace RennoVo.BL
                 fontStyle += iTextSharp.text.Font.UNDERLINE;
             }
 
-            iTextSharp.text.Color underlyingFontColor;
-            underlyingFontColor = new iTextSharp.text.Color(formattedText.ForegroundColor.R, formattedText.ForegroundColor.G, formattedText.ForegroundColor.B);
+            iTextSharp.text.BaseColor underlyingFontColor;
+            underlyingFontColor = new iTextSharp.text.BaseColor(formattedText.ForegroundColor.R, formattedText.ForegroundColor.G, formattedText.ForegroundColor.B);
 
             iTextSharp.text.Font result;
 
