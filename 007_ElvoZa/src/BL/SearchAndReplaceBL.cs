@@ -43,7 +43,7 @@ namespace ElvoZa.BL
             }
             if (document.Producer.IndexOf(searchFor, comparison) >= 0)
             {
-                pdfDocument.Info.Producer = ReplaceString(document.Producer, searchFor, replaceWith, comparison);
+                pdfDocument.Info.Elements.SetString("/Producer", ReplaceString(document.Producer, searchFor, replaceWith, comparison));
             }
 
             // The edited copy is saved beside the original under a random name, so the original

@@ -13,6 +13,10 @@ namespace ElvoZa.DI
         {
             // Documents built from a file path receive this service through property injection.
             Bind<IPasswordDialogService>().To<PasswordDialogService>();
+            Bind<ILicenseService>().To<Service.Impl.LicenseService>();
+            Bind<IRegistryService>().To<Service.Impl.RegistryService>();
+            Bind<ISettingsService>().To<Service.Impl.SettingsService>();
+            Bind<IProcessService>().To<Service.Impl.ProcessService>();
         }
     }
 }

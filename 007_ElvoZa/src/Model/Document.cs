@@ -15,7 +15,7 @@ namespace ElvoZa.Model
     /// Metadata of one PDF file as shown in the UI. The property setters only raise change
     /// notifications; nothing is written to the file from this class.
     /// </summary>
-    public class Document : BaseViewModel
+    public partial class Document : BaseViewModel
     {
         private bool _isSelected;
 
@@ -136,9 +136,9 @@ namespace ElvoZa.Model
                     throw ex;
                 }
 
-                // Password problems are recognised by the PdfSharp message text, since no
-                // dedicated exception type is caught here.
-                if (ex.Message.Contains(PdfSharp.PSSR.OwnerPasswordRequired) || ex.Message.Contains(PdfSharp.PSSR.InvalidPassword))
+                // Password problems are the reader's own exceptions (a missing owner password or a
+                // wrong one); other failures are forwarded.
+                if (ex is PdfReaderException)
                 {
                     // is password required or was entered an incorrect password?
 
@@ -171,6 +171,7 @@ namespace ElvoZa.Model
         {
             // ReadOnly mode never prompts, so a password error here reaches the caller.
             var pdfDocument = Open(PdfDocumentOpenMode.ReadOnly);
+            PageCount = pdfDocument.PageCount;
 
             Title = pdfDocument.Info.Title;
             Author = pdfDocument.Info.Author;
@@ -332,6 +333,7 @@ namespace ElvoZa.Model
             ModificationDate = document.ModificationDate;
             Creator = document.Creator;
             Producer = document.Producer;
+            PageCount = document.PageCount;
         }
     }
 }

@@ -1,6 +1,6 @@
 namespace ElvoZa.Resources
 {
-    public class Definitions
+    public partial class Definitions
     {
         /// <summary>
         /// Placeholder tokens. Each one ends in %, so %current_date% never matches inside

@@ -224,7 +224,7 @@ namespace ElvoZa.ViewModel
 
                 if (this.DocumentTemplate.ProducerIsEnabled)
                 {
-                    pdfDoc.Info.Producer = SubstitutePlaceholders(this.DocumentTemplate.Producer, document.Filename, pdfDoc);
+                    pdfDoc.Info.Elements.SetString("/Producer", SubstitutePlaceholders(this.DocumentTemplate.Producer, document.Filename, pdfDoc));
                 }
 
                 //Save file
@@ -518,9 +518,9 @@ namespace ElvoZa.ViewModel
             }
             catch (Exception ex)
             {
-                // Password errors are told apart from others only by comparing the exception
-                // message with the library's resource texts.
-                if (ex.Message.Contains(PdfSharp.PSSR.PasswordRequired) || ex.Message.Contains(PdfSharp.PSSR.InvalidPassword))
+                // Password errors are the PDF reader's own exceptions (a password is required or
+                // the one given is wrong).
+                if (ex is PdfSharp.Pdf.IO.PdfReaderException)
                 {
                     string passwordUser = this.PasswordDialogService.ShowPasswordDialog(Path.GetFileName(file));
                     if (passwordUser != null)

@@ -1,14 +1,9 @@
 namespace ElvoZa.Resources
 {
-    public class Definitions
+    public partial class Definitions
     {
         public Definitions()
         {
         }
-
-        /// <summary>
-        /// File limit for the free edition.
-        /// </summary>
-        public static int FreewareMaxFileCount = 5;
     }
 }

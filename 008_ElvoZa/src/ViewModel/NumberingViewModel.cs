@@ -66,8 +66,8 @@ namespace ElvoZa.ViewModel
       }
       catch (Exception ex)
       {
-        NLogger.Instance.Log(string.Format("Error parsing enum value [{0}]{1}", settings.TextAlignment, ex.Message), LogType.Error);
-        NLogger.Instance.Log(ex.StackTrace, LogType.Debug);
+        NLogger.Instance.Log(string.Format("Error parsing enum value [{0}]{1}", settings.TextAlignment, ex.Message), LogType.ERROR);
+        NLogger.Instance.Log(ex.StackTrace, LogType.DEBUG);
       }
       // Builds a new text object, so the FormattedText setter always sees a different reference
       // and raises its notification. The colour is rebuilt from the stored System.Drawing colour

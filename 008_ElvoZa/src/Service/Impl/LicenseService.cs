@@ -1,6 +1,6 @@
 using ElvoZa.DI;
 using ElvoZa.Model;
-using ElvoZa.Util;
+using SoftwareProtection.Crypt;
 using Ninject;
 using System;
 

@@ -1,5 +1,5 @@
 using ElvoZa.Properties;
-using ElvoZa.Util;
+using SoftwareProtection.Crypt;
 using System;
 
 namespace ElvoZa.Service.Impl
