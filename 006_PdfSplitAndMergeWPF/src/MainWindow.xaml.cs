@@ -10,14 +10,14 @@ using System.Windows.Interop;
 using System.Windows.Media;
 using ImageToPDFLib;
 using Microsoft.Win32;
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 using PdfSplitAndMergeWPF.Misc;
 using PdfSplitAndMergeWPF.Properties;
 using PdfSplitAndMergeWPF.Resources;
 using PdfSplitAndMergeWPF.UI;
 using PdfSplitAndMergeWPF.Util;
 using PdfSplitAndMergeWPF.ViewModel;
-using PDFSPplitAndMergeWPF.Misc;
+using ImageToPDFLib.UI;
 using HWND = System.IntPtr;
 
 namespace PdfSplitAndMergeWPF
@@ -40,7 +40,7 @@ namespace PdfSplitAndMergeWPF
             if (System.Environment.OSVersion.Version.Major < 6 || !NonClientRegionAPI.DwmIsCompositionEnabled())
             {
                 int captionHeight = (int)System.Windows.Forms.SystemInformation.CaptionHeight;
-                NLogger.Instance.Log("Window caption height: " + captionHeight, LogType.FILE);
+                NLogger.Instance.Log("Window caption height: " + captionHeight, LogType.DEBUG);
                 this.Ribbon.Margin = new Thickness(0, -captionHeight, 0, 0);
                 this.LayoutRoot.Background = new SolidColorBrush(Color.FromRgb(0xDF, 0xE9, 0xF5));
                 this.TransparencyHelpBorder.Visibility = Visibility.Collapsed;
@@ -103,7 +103,7 @@ namespace PdfSplitAndMergeWPF
 
         private void RemoveTempFiles()
         {
-            NLogger.Instance.Log("RemoveTempFiles() called.", LogType.FILE);
+            NLogger.Instance.Log("RemoveTempFiles() called.", LogType.DEBUG);
 
             try
             {

@@ -9,7 +9,6 @@ using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using Microsoft.Win32;
 using PdfSplitAndMergeWPF.ViewModel;
-using PdfSplitAndMergeWPF.other;
 using ImageToPDFLib.UI;
 using System.ComponentModel;
 using ImageToPDFLib.Model;

@@ -10,7 +10,6 @@ using System.Windows.Threading;
 using Microsoft.Win32;
 using PdfSplitAndMergeWPF.ViewModel;
 using ImageToPDFLib;
-using PdfSplitAndMergeWPF.other;
 
 namespace PdfSplitAndMergeWPF.View
 {
@@ -63,7 +62,7 @@ namespace PdfSplitAndMergeWPF.View
                 // Template height follows the list height minus the offset; with a 500 px list,
                 // items get 462 px.
                 mainWindowViewModel.TemplateGridHeight = e.NewSize.Height - itemHeightOffset;
-                NLogger.Instance.Log("ImageView: Height set to " + mainWindowViewModel.TemplateGridHeight, LogType.Debug);
+                NLogger.Instance.Log("ImageView: Height set to " + mainWindowViewModel.TemplateGridHeight, LogType.DEBUG);
             }
         }
 

@@ -952,9 +952,9 @@ namespace PdfSplitAndMergeWPF.ViewModel
                     }
                 }
 
-                NLogger.Instance.Log("Generating PDF document...", LogType.Debug);
-                NLogger.Instance.Log("destinationPath: " + destinationPath, LogType.Debug);
-                NLogger.Instance.Log("destinationFile: " + destinationFile, LogType.Debug);
+                NLogger.Instance.Log("Generating PDF document...", LogType.DEBUG);
+                NLogger.Instance.Log("destinationPath: " + destinationPath, LogType.DEBUG);
+                NLogger.Instance.Log("destinationFile: " + destinationFile, LogType.DEBUG);
 
                  ImageToPDFParameter parameter = new ImageToPDFParameter();     
                 parameter.Columns = Columns;
@@ -971,11 +971,11 @@ namespace PdfSplitAndMergeWPF.ViewModel
 
 
 
-                NLogger.Instance.Log("Columns: "+Columns, LogType.Debug);
-                NLogger.Instance.Log("Rows: "+Rows, LogType.Debug);
-                NLogger.Instance.Log("ImageMargin: "+ImageMargin, LogType.Debug);
-                NLogger.Instance.Log("_currentPageSize: "+_currentPageSize, LogType.Debug);
-                NLogger.Instance.Log("PageOrientation: "+PageOrientation, LogType.Debug);         
+                NLogger.Instance.Log("Columns: "+Columns, LogType.DEBUG);
+                NLogger.Instance.Log("Rows: "+Rows, LogType.DEBUG);
+                NLogger.Instance.Log("ImageMargin: "+ImageMargin, LogType.DEBUG);
+                NLogger.Instance.Log("_currentPageSize: "+_currentPageSize, LogType.DEBUG);
+                NLogger.Instance.Log("PageOrientation: "+PageOrientation, LogType.DEBUG);         
         
                 // Without a fixed page size each page takes the image's own size, so DPI
                 // adjustment is always turned off in that case.
@@ -1008,22 +1008,22 @@ namespace PdfSplitAndMergeWPF.ViewModel
                     parameter.PdfDocumentInfo = null;
                 }
 
-                NLogger.Instance.Log("Dpi: "+Dpi, LogType.Debug);
-                NLogger.Instance.Log("JpegQuality: " + JpegQuality, LogType.Debug);
-                NLogger.Instance.Log("CreateBookmarks: "+CreateBookmarks, LogType.Debug);
-                NLogger.Instance.Log("CreateOnePDFFilePerPage: "+_oneFilePerPage, LogType.Debug);
-                NLogger.Instance.Log("ShowInViewer: "+ShowInViewer, LogType.Debug);
-                NLogger.Instance.Log("SetPageSize: "+SetPageSize, LogType.Debug);
+                NLogger.Instance.Log("Dpi: "+Dpi, LogType.DEBUG);
+                NLogger.Instance.Log("JpegQuality: " + JpegQuality, LogType.DEBUG);
+                NLogger.Instance.Log("CreateBookmarks: "+CreateBookmarks, LogType.DEBUG);
+                NLogger.Instance.Log("CreateOnePDFFilePerPage: "+_oneFilePerPage, LogType.DEBUG);
+                NLogger.Instance.Log("ShowInViewer: "+ShowInViewer, LogType.DEBUG);
+                NLogger.Instance.Log("SetPageSize: "+SetPageSize, LogType.DEBUG);
                 if (parameter.PdfDocumentInfo == null)
                 {
-                    NLogger.Instance.Log("No metadata set.", LogType.Debug);
+                    NLogger.Instance.Log("No metadata set.", LogType.DEBUG);
                 }
                 else
                 {
-                    NLogger.Instance.Log("Title: " + parameter.PdfDocumentInfo.Title, LogType.Debug);
-                    NLogger.Instance.Log("Author: " + parameter.PdfDocumentInfo.Author, LogType.Debug);
-                    NLogger.Instance.Log("Subject: " + parameter.PdfDocumentInfo.Subject, LogType.Debug);
-                    NLogger.Instance.Log("Keywords: " + parameter.PdfDocumentInfo.Keywords, LogType.Debug);
+                    NLogger.Instance.Log("Title: " + parameter.PdfDocumentInfo.Title, LogType.DEBUG);
+                    NLogger.Instance.Log("Author: " + parameter.PdfDocumentInfo.Author, LogType.DEBUG);
+                    NLogger.Instance.Log("Subject: " + parameter.PdfDocumentInfo.Subject, LogType.DEBUG);
+                    NLogger.Instance.Log("Keywords: " + parameter.PdfDocumentInfo.Keywords, LogType.DEBUG);
                 }
 
 
@@ -1162,8 +1162,8 @@ namespace PdfSplitAndMergeWPF.ViewModel
             }
             catch (Exception e)
             {
-                NLogger.Instance.Log("An error occured: " + e.Message, LogType.Error);
-                NLogger.Instance.Log(e.StackTrace, LogType.Debug);
+                NLogger.Instance.Log("An error occured: " + e.Message, LogType.ERROR);
+                NLogger.Instance.Log(e.StackTrace, LogType.DEBUG);
                 MessageBox.Show(Strings.ErrorOccured + ": " + e.Message, Strings.Error, MessageBoxButton.OK, MessageBoxImage.Error);
 
             }
@@ -1208,8 +1208,8 @@ namespace PdfSplitAndMergeWPF.ViewModel
             }
             catch (Exception e)
             {
-                NLogger.Instance.Log("An error occured: " + e.Message, LogType.Error);
-                NLogger.Instance.Log(e.StackTrace, LogType.Debug);
+                NLogger.Instance.Log("An error occured: " + e.Message, LogType.ERROR);
+                NLogger.Instance.Log(e.StackTrace, LogType.DEBUG);
                 MessageBox.Show(Strings.ErrorOccured + ": " + e.Message, Strings.Error, MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
@@ -1255,8 +1255,8 @@ namespace PdfSplitAndMergeWPF.ViewModel
             }
             catch (Exception e)
             {
-                NLogger.Instance.Log("An error occured: " + e.Message, LogType.Error);
-                NLogger.Instance.Log(e.StackTrace, LogType.Debug);
+                NLogger.Instance.Log("An error occured: " + e.Message, LogType.ERROR);
+                NLogger.Instance.Log(e.StackTrace, LogType.DEBUG);
                 MessageBox.Show(Strings.ErrorOccured + ": " + e.Message, Strings.Error, MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
@@ -1320,8 +1320,8 @@ namespace PdfSplitAndMergeWPF.ViewModel
             }
             catch (Exception e)
             {
-                NLogger.Instance.Log("An error occured: " + e.Message, LogType.Error);
-                NLogger.Instance.Log(e.StackTrace, LogType.Debug);
+                NLogger.Instance.Log("An error occured: " + e.Message, LogType.ERROR);
+                NLogger.Instance.Log(e.StackTrace, LogType.DEBUG);
                 MessageBox.Show(Strings.ErrorOccured + ": " + e.Message, Strings.Error, MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
@@ -1366,8 +1366,8 @@ namespace PdfSplitAndMergeWPF.ViewModel
             }
             catch (Exception e)
             {
-                NLogger.Instance.Log("An error occured: " + e.Message, LogType.Error);
-                NLogger.Instance.Log(e.StackTrace, LogType.Debug);
+                NLogger.Instance.Log("An error occured: " + e.Message, LogType.ERROR);
+                NLogger.Instance.Log(e.StackTrace, LogType.DEBUG);
                 MessageBox.Show(Strings.ErrorOccured + ": " + e.Message, Strings.Error, MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
@@ -1401,8 +1401,8 @@ namespace PdfSplitAndMergeWPF.ViewModel
             }
             catch (Exception e)
             {
-                NLogger.Instance.Log("An error occured: " + e.Message, LogType.Error);
-                NLogger.Instance.Log(e.StackTrace, LogType.Debug);
+                NLogger.Instance.Log("An error occured: " + e.Message, LogType.ERROR);
+                NLogger.Instance.Log(e.StackTrace, LogType.DEBUG);
                 MessageBox.Show(Strings.ErrorOccured + ": " + e.Message, Strings.Error, MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
@@ -1442,8 +1442,8 @@ namespace PdfSplitAndMergeWPF.ViewModel
             }
             catch (Exception e)
             {
-                NLogger.Instance.Log("An error occured: " + e.Message, LogType.Error);
-                NLogger.Instance.Log(e.StackTrace, LogType.Debug);
+                NLogger.Instance.Log("An error occured: " + e.Message, LogType.ERROR);
+                NLogger.Instance.Log(e.StackTrace, LogType.DEBUG);
                 MessageBox.Show(Strings.ErrorOccured + ": " + e.Message, Strings.Error, MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
@@ -1508,8 +1508,8 @@ namespace PdfSplitAndMergeWPF.ViewModel
             }
             catch (Exception e)
             {
-                NLogger.Instance.Log("An error occured: " + e.Message, LogType.Error);
-                NLogger.Instance.Log(e.StackTrace, LogType.Debug);
+                NLogger.Instance.Log("An error occured: " + e.Message, LogType.ERROR);
+                NLogger.Instance.Log(e.StackTrace, LogType.DEBUG);
                 MessageBox.Show(Strings.ErrorOccured + ": " + e.Message, Strings.Error, MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
@@ -1540,8 +1540,8 @@ namespace PdfSplitAndMergeWPF.ViewModel
             }
             catch (Exception e)
             {
-                NLogger.Instance.Log("An error occured: " + e.Message, LogType.Error);
-                NLogger.Instance.Log(e.StackTrace, LogType.Debug);
+                NLogger.Instance.Log("An error occured: " + e.Message, LogType.ERROR);
+                NLogger.Instance.Log(e.StackTrace, LogType.DEBUG);
                 MessageBox.Show(Strings.ErrorOccured + ": " + e.Message, Strings.Error, MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
@@ -1578,8 +1578,8 @@ namespace PdfSplitAndMergeWPF.ViewModel
             }
             catch (Exception e)
             {
-                NLogger.Instance.Log("An error occured: " + e.Message, LogType.Error);
-                NLogger.Instance.Log(e.StackTrace, LogType.Debug);
+                NLogger.Instance.Log("An error occured: " + e.Message, LogType.ERROR);
+                NLogger.Instance.Log(e.StackTrace, LogType.DEBUG);
                 MessageBox.Show(Strings.ErrorOccured + ": " + e.Message, Strings.Error, MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
@@ -1613,8 +1613,8 @@ namespace PdfSplitAndMergeWPF.ViewModel
             }
             catch (Exception e)
             {
-                NLogger.Instance.Log("An error occured: " + e.Message, LogType.Error);
-                NLogger.Instance.Log(e.StackTrace, LogType.Debug);
+                NLogger.Instance.Log("An error occured: " + e.Message, LogType.ERROR);
+                NLogger.Instance.Log(e.StackTrace, LogType.DEBUG);
                 MessageBox.Show(Strings.ErrorOccured + ": " + e.Message, Strings.Error, MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
@@ -1673,7 +1673,7 @@ namespace PdfSplitAndMergeWPF.ViewModel
 
         public void ChooseDestinationPath()
         {
-            NLogger.Instance.Log("ChooseDestinationPath called.", LogType.Debug);
+            NLogger.Instance.Log("ChooseDestinationPath called.", LogType.DEBUG);
             try
             {
             System.Windows.Forms.FolderBrowserDialog dlg = new System.Windows.Forms.FolderBrowserDialog();
@@ -1689,12 +1689,12 @@ namespace PdfSplitAndMergeWPF.ViewModel
                 this.DestinationPath = dlg.SelectedPath;
                 new Settings() { DestinationPath = this.DestinationPath }.Save();
             }
-            NLogger.Instance.Log("New destination path selected: " + this.DestinationPath, LogType.Info);
+            NLogger.Instance.Log("New destination path selected: " + this.DestinationPath, LogType.INFO);
             }
             catch (Exception e)
             {
-                NLogger.Instance.Log("An error occured: " + e.Message, LogType.Error);
-                NLogger.Instance.Log(e.StackTrace, LogType.Debug);
+                NLogger.Instance.Log("An error occured: " + e.Message, LogType.ERROR);
+                NLogger.Instance.Log(e.StackTrace, LogType.DEBUG);
                 MessageBox.Show(Strings.ErrorOccured + ": " + e.Message, Strings.Error, MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
@@ -2495,7 +2495,7 @@ namespace PdfSplitAndMergeWPF.ViewModel
                     NotifyPropertyChanged("SetPageSize");
                     NotifyPropertyChanged("CurrentViewIsImageView");
                     NotifyPropertyChanged("CurrentViewIsPageView");
-                    NotifyPropertyChanged("CurrentViewIsPdfOptions");
+                    NotifyPropertyChanged("CurrentViewIsPDFOptions");
                     NotifyPropertyChanged("CurrentViewIsPageViewNoPageSize");
                 }
             }

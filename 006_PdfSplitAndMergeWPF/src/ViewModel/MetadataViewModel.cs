@@ -82,8 +82,8 @@ namespace PdfSplitAndMergeWPF.ViewModel
                     }
                     catch (Exception ex)
                     {
-                        NLogger.Instance.Log(Resources.Strings.ErrorWhileOpeningMetadataFile + ", Exception: " + ex.Message, LogType.Error);
-                        NLogger.Instance.Log(ex.StackTrace, LogType.Debug);
+                        NLogger.Instance.Log(Resources.Strings.ErrorWhileOpeningMetadataFile + ", Exception: " + ex.Message, LogType.ERROR);
+                        NLogger.Instance.Log(ex.StackTrace, LogType.DEBUG);
                         MessageBox.Show(Resources.Strings.ErrorWhileOpeningMetadataFile, Resources.Strings.Error,
                             MessageBoxButton.OK, MessageBoxImage.Error);
                     }

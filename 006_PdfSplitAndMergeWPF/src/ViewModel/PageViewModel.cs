@@ -172,7 +172,7 @@ namespace PdfSplitAndMergeWPF.ViewModel
 
                 System.Drawing.Imaging.EncoderParameter qualityParam = new System.Drawing.Imaging.EncoderParameter(
                     System.Drawing.Imaging.Encoder.Quality, (long)nQuality);
-                System.Drawing.Imaging.ImageCodecInfo codec = PDFMerger.GetEncoderInfo("image/jpeg");
+                System.Drawing.Imaging.ImageCodecInfo codec = ImageToPDFLib.Misc.PdfMerger.GetEncoderInfo("image/jpeg");
                 System.Drawing.Imaging.EncoderParameters encoderParams = new System.Drawing.Imaging.EncoderParameters(1);
                 encoderParams.Param[0] = qualityParam;
                 if (backgroundWorker.CancellationPending)

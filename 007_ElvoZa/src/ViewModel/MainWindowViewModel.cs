@@ -2,6 +2,7 @@ using Hardcodet.Wpf.TaskbarNotification;
 using ElvoZa.BL;
 using ElvoZa.DI;
 using ElvoZa.Misc;
+using ImageToPDFLib.UI;
 using ElvoZa.Model;
 using ElvoZa.Resources;
 using ElvoZa.Service;

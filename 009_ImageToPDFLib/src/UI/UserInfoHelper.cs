@@ -1,15 +1,14 @@
 using System;
 using System.Windows.Controls;
 using Hardcodet.Wpf.TaskbarNotification;
-using ElvoZa.Resources;
 
-namespace ElvoZa.Misc
+namespace ImageToPDFLib.UI
 {
     /// <summary>
     /// Process-wide holder for the tray icon and status bar. Until Init runs, the balloon methods
     /// do nothing and ShowStatusBarText only writes to the console.
     /// </summary>
-    internal class UserInfoHelper
+    public class UserInfoHelper
     {
         private static UserInfoHelper instance;
 
@@ -31,6 +30,9 @@ namespace ElvoZa.Misc
             }
         }
         #endregion
+
+        /// <summary>The program's name, the title of balloon tips that have none of their own.</summary>
+        public string ApplicationName { get; set; }
 
         public void Init(TaskbarIcon notifyIcon, TextBlock statusBarTextBlock)
         {
@@ -57,7 +59,7 @@ namespace ElvoZa.Misc
         /// </summary>
         public void ShowBalloonTip(string message, BalloonIcon balloonIcon = BalloonIcon.Info)
         {
-            var title = Strings.ApplicationName;
+            var title = ApplicationName;
             if (notifyIcon != null)
             {
                 if (message.Length >= 250)

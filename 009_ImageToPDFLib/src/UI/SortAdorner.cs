@@ -4,7 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
 
-namespace ElvoZa.Misc
+namespace ImageToPDFLib.UI
 {
     public class SortAdorner : Adorner
     {
