@@ -23,6 +23,8 @@ namespace Peldevio.ApplicationFramework.Transfer.Wizards.ProjectTransfer
     {
         private ITransferView m_View;
         private EventHandler<MessageEventArgs> m_FileReceiveHandler;
+        // Ends the listening of the last discovery; held here so the timer is not collected before it fires.
+        private Timer m_DiscoveryEnd;
 
         public ProjectTransferWindow(IProjectTransfer transfer)
         {
@@ -130,6 +132,11 @@ namespace Peldevio.ApplicationFramework.Transfer.Wizards.ProjectTransfer
         /// <summary>Asks the terminals for their addresses and lists those that answer within two seconds.</summary>
         public void DiscoverTerminals()
         {
+            if (m_DiscoveryEnd != null)
+            {
+                // A discovery still listening ends now, so the two do not share the reply port.
+                m_DiscoveryEnd.Change(0, Timeout.Infinite);
+            }
             m_Terminals.Items.Clear();
             UdpSocketClient client = new UdpSocketClient(true) { ListenerPort = DiscoveryListenPort, SendPort = DiscoverySendPort };
             client.ConnectedTerminalReply += (sender, e) =>
@@ -142,7 +149,7 @@ namespace Peldevio.ApplicationFramework.Transfer.Wizards.ProjectTransfer
             };
             client.Open();
             client.Send(DiscoveryAddress, UdpRequestTask.BuildRequest("getip"));
-            new Timer(state => client.Close(), null, 2000, Timeout.Infinite);
+            m_DiscoveryEnd = new Timer(state => client.Close(), null, 2000, Timeout.Infinite);
         }
 
         private void AddTerminal(TerminalAppearanceInfo terminal)
