@@ -14,6 +14,12 @@ namespace Enterprise.Tests
 {
     public class ElvoZaTests
     {
+        // The licence check reads the registry: the test registry is set up before that.
+        static ElvoZaTests()
+        {
+            Assert.NotNull(TemporaryRegistry.Folder);
+        }
+
         private static string MakePdf(string title, string author)
         {
             string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".pdf");

@@ -9,15 +9,21 @@ using Xunit;
 
 namespace Enterprise.Tests
 {
+    // Mono keeps HKEY_CLASSES_ROOT in its machine store and reads MONO_REGISTRY_PATH once, at the first use of any
+    // registry key in the process: every test class that touches the registry names this folder first.
+    internal static class TemporaryRegistry
+    {
+        internal static readonly string Folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+
+        static TemporaryRegistry()
+        {
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Folder);
+        }
+    }
+
     public class OPCDriverManagerTests
     {
-        private static readonly string RegistryFolder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-
-        // Mono keeps HKEY_CLASSES_ROOT in its machine store: point it at a temporary folder before the first use.
-        static OPCDriverManagerTests()
-        {
-            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", RegistryFolder);
-        }
+        private static readonly string RegistryFolder = TemporaryRegistry.Folder;
 
         private readonly Guid driverClsid = Guid.NewGuid(), serverClsid = Guid.NewGuid(), otherClsid = Guid.NewGuid();
         private readonly string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
