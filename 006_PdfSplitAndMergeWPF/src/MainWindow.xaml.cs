@@ -119,6 +119,15 @@ namespace PdfSplitAndMergeWPF
             }
         }
 
+        private void pagesView_SizeChanged(object sender, SizeChangedEventArgs e)
+        {
+            if (e.HeightChanged)
+            {
+                // A page fills the height of the page view less its margin of 8 above and below.
+                mainWindowViewModel.PageViewModel.ListViewPagesHeight = e.NewSize.Height - 16;
+            }
+        }
+
         private void ribbonButtonSelectScanDevice_Click(object sender, RoutedEventArgs e)
         {
         }

@@ -8,8 +8,8 @@ using System.Windows.Threading;
 namespace ImageToPDFLib
 {
     /// <summary>
-    /// A list that views can bind to: it notifies changes, and Add made from another thread is carried out on the
-    /// thread that created the list (the UI thread), so bound views only see changes there. DoAdd adds directly.
+    /// A list that views can bind to: it notifies changes, and every change made from another thread is carried out on
+    /// the thread that created the list (the UI thread), so bound views only see changes there. DoAdd adds directly.
     /// </summary>
     public class SafeObservable<T> : IList<T>, INotifyCollectionChanged, INotifyPropertyChanged
     {
@@ -40,26 +40,35 @@ namespace ImageToPDFLib
             get { lock (m_Lock) { return m_Items[index]; } }
             set
             {
-                T old;
-                lock (m_Lock)
+                OnDispatcherThread(() =>
                 {
-                    old = m_Items[index];
-                    m_Items[index] = value;
-                }
-                OnChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, value, old, index));
+                    T old;
+                    lock (m_Lock)
+                    {
+                        old = m_Items[index];
+                        m_Items[index] = value;
+                    }
+                    OnChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, value, old, index));
+                });
             }
         }
 
         /// <summary>Adds on the thread that created the list.</summary>
         public void Add(T item)
         {
+            OnDispatcherThread(() => DoAdd(item));
+        }
+
+        /// <summary>Runs the change at once on the thread that created the list, else waits for that thread to run it.</summary>
+        private void OnDispatcherThread(Action change)
+        {
             if (m_Dispatcher.CheckAccess())
             {
-                DoAdd(item);
+                change();
             }
             else
             {
-                m_Dispatcher.Invoke(new Action<T>(DoAdd), item);
+                m_Dispatcher.Invoke(change);
             }
         }
 
@@ -77,47 +86,61 @@ namespace ImageToPDFLib
 
         public void Insert(int index, T item)
         {
-            lock (m_Lock)
+            OnDispatcherThread(() =>
             {
-                m_Items.Insert(index, item);
-            }
-            OnChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, item, index));
+                lock (m_Lock)
+                {
+                    m_Items.Insert(index, item);
+                }
+                OnChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, item, index));
+            });
         }
 
         public void RemoveAt(int index)
         {
-            T item;
-            lock (m_Lock)
+            OnDispatcherThread(() =>
             {
-                item = m_Items[index];
-                m_Items.RemoveAt(index);
-            }
-            OnChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, item, index));
+                T item;
+                lock (m_Lock)
+                {
+                    item = m_Items[index];
+                    m_Items.RemoveAt(index);
+                }
+                OnChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, item, index));
+            });
         }
 
         public bool Remove(T item)
         {
-            int index;
-            lock (m_Lock)
+            bool removed = false;
+            OnDispatcherThread(() =>
             {
-                index = m_Items.IndexOf(item);
-                if (index < 0)
+                int index;
+                lock (m_Lock)
                 {
-                    return false;
+                    index = m_Items.IndexOf(item);
+                    if (index < 0)
+                    {
+                        return;
+                    }
+                    m_Items.RemoveAt(index);
                 }
-                m_Items.RemoveAt(index);
-            }
-            OnChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, item, index));
-            return true;
+                removed = true;
+                OnChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, item, index));
+            });
+            return removed;
         }
 
         public void Clear()
         {
-            lock (m_Lock)
+            OnDispatcherThread(() =>
             {
-                m_Items.Clear();
-            }
-            OnChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+                lock (m_Lock)
+                {
+                    m_Items.Clear();
+                }
+                OnChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+            });
         }
 
         public int IndexOf(T item)

@@ -32,8 +32,8 @@ namespace PdfSplitAndMergeWPF.ViewModel
 
         private void ClearMetadata()
         {
-            // Clears the current object in place rather than replacing it, so no PdfDocumentInfo
-            // change notification is raised here.
+            // Clears the current object in place rather than replacing it; its own property
+            // notifications empty the bound fields.
             PdfDocumentInfo.Clear();
         }
         public bool CanClearMetadata { get { return true; } }

@@ -26,14 +26,21 @@ namespace SoftwareProtection.Crypt
             }
         }
 
-        /// <summary>The text back; throws for text that EncryptToString did not make.</summary>
+        /// <summary>The text back; null for text that EncryptToString did not make.</summary>
         public string DecryptString(string encrypted)
         {
-            using (Aes aes = Aes.Create())
-            using (ICryptoTransform decryptor = aes.CreateDecryptor(Key, Vector))
+            try
             {
-                byte[] cipher = Convert.FromBase64String(encrypted);
-                return Encoding.UTF8.GetString(decryptor.TransformFinalBlock(cipher, 0, cipher.Length));
+                using (Aes aes = Aes.Create())
+                using (ICryptoTransform decryptor = aes.CreateDecryptor(Key, Vector))
+                {
+                    byte[] cipher = Convert.FromBase64String(encrypted);
+                    return Encoding.UTF8.GetString(decryptor.TransformFinalBlock(cipher, 0, cipher.Length));
+                }
+            }
+            catch (Exception)
+            {
+                return null;
             }
         }
     }
