@@ -113,14 +113,8 @@ namespace ElvoZa.Model
                 else if (Password != null)
                 {
                     // Password (or user password, same thing) has been previously entered once. Try to use again.
-                    PdfPasswordProvider passwordProvider = null;
-                    // The provider hands the stored user password to PdfSharp when it asks for
-                    // one.
-                    passwordProvider = new PdfPasswordProvider(arg => 
-                        arg.Password = Password
-                    );
-
-                    pdfDocument = PdfReader.Open(FullPath, openMode, passwordProvider);
+                    // A wrong one, or a user password where modifying needs the owner's, throws a PdfReaderException.
+                    pdfDocument = PdfReader.Open(FullPath, Password, openMode);
                 }
                 else
                 {
