@@ -11,9 +11,11 @@ using ImageToPDFLib.Util;
 using Microsoft.Win32;
 using PdfSharp;
 using PdfSharp.Drawing;
+using PdfSharp.Fonts;
 using PdfSharp.Pdf;
 using PdfSharp.Pdf.IO;
 using PdfSharp.Pdf.Security;
+using PdfSharp.Snippets.Font;
 using Document = iTextSharp.text.Document;
 using PdfCopy = iTextSharp.text.pdf.PdfCopy;
 using PdfReader = iTextSharp.text.pdf.PdfReader;
@@ -30,6 +32,16 @@ namespace ImageToPDFLib.Misc
     {
         private static string passwordFile;
         private static string currentPassword;
+
+        /// <summary>
+        /// PDFsharp finds fonts only where it is told to: Windows' own fonts on Windows, else the fonts that come
+        /// with PDFsharp (its fail-safe resolver). This runs once, before the first font is made.
+        /// </summary>
+        static PdfMerger()
+        {
+            GlobalFontSettings.UseWindowsFontsUnderWindows = true;
+            GlobalFontSettings.FallbackFontResolver = new FailsafeFontResolver();
+        }
 
         /// <summary>
         /// Merges images and page ranges of PDF files into a single PDF file.
@@ -161,7 +173,7 @@ namespace ImageToPDFLib.Misc
                     }
                     catch (Exception ex)
                     {
-                        MessageBox.Show(ex.Message);
+                        ShowMessage(ex.Message);
                         return;
                     }
 
@@ -209,8 +221,14 @@ namespace ImageToPDFLib.Misc
             }
             catch (IOException ex)
             {
-                MessageBox.Show(ex.Message);
+                ShowMessage(ex.Message);
             }
+        }
+
+        // Kept apart from MergePDFs: the message box is WPF's, which only Windows has, and merging runs elsewhere too.
+        private static void ShowMessage(string message)
+        {
+            MessageBox.Show(message);
         }
 
         /// <summary>
