@@ -1,5 +1,10 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Resources;
+using System.Threading.Tasks;
 using System.Xml.Serialization;
 using ElvoZa.BL;
 using ElvoZa.DI;
@@ -9,6 +14,7 @@ using ElvoZa.Service.Impl;
 using Ninject;
 using PdfSharp.Pdf.IO;
 using Xunit;
+using YC4Helper;
 
 namespace Enterprise.Tests
 {
@@ -81,6 +87,83 @@ namespace Enterprise.Tests
             Assert.IsType<PasswordDialogService>(new Document(MakePdf("t", "a")).PasswordDialogService);
 
             Assert.Equal(LicenseType.Undefined, license.GetLicenseType());
+        }
+
+        [Fact]
+        public void AWrongPasswordFailsAtOnceAndTheRightOneReadsTheTitle()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".pdf");
+            using (PdfSharp.Pdf.PdfDocument document = new PdfSharp.Pdf.PdfDocument())
+            {
+                document.AddPage();
+                document.Info.Title = "Protected";
+                document.SecuritySettings.UserPassword = "user";
+                document.SecuritySettings.OwnerPassword = "owner";
+                document.Save(path);
+            }
+
+            // A hang ends the wait without an exception.
+            AggregateException wrong = Assert.Throws<AggregateException>(() => Task.Run(() => new Document(path, "wrong", null)).Wait(10000));
+            Assert.IsType<PdfReaderException>(wrong.InnerException);
+            OwnerPasswordDialog dialog = new OwnerPasswordDialog();
+            Document opened = new Document(path, "user", dialog);
+            Assert.Equal("Protected", opened.Title);
+
+            // Writing needs the owner password: with the user's alone the owner's is asked for.
+            Assert.True(Task.Run(() => opened.Open(PdfDocumentOpenMode.Modify).Dispose()).Wait(10000));
+            Assert.Equal(1, dialog.Asked);
+        }
+
+        private class OwnerPasswordDialog : IPasswordDialogService
+        {
+            public int Asked;
+
+            public string ShowOwnerPasswordDialog(string filename)
+            {
+                Asked++;
+                return "owner";
+            }
+
+            public string ShowPasswordDialog(string filename)
+            {
+                return null;
+            }
+        }
+
+        // A trial whose stored start does not decrypt counts as expired: the licence check stays in force.
+        [Fact]
+        public void ATrialWhoseStartDoesNotDecryptHasExpired()
+        {
+            ElvoZa.Properties.Settings settings = new ElvoZa.Properties.Settings();
+            try
+            {
+                settings.LicenseType = "UFNLbtAB4xGCmSQPYohwmw==";
+                settings.TrialLicense = "not a stored date";
+                settings.Save();
+
+                Assert.Equal(LicenseType.CommercialTrialExpired, new LicenseService().GetLicenseType());
+            }
+            finally
+            {
+                settings.LicenseType = "";
+                settings.TrialLicense = "";
+                settings.Save();
+            }
+        }
+
+        // App.xaml of both programs has no BAML, so WPF resolves StartupUri="MainWindow.xaml" from the assembly's root.
+        [Fact]
+        public void TheStartupWindowOfElvoZaAndYC4HelperLiesAtTheRootOfTheirResources()
+        {
+            foreach (Assembly program in new[] { typeof(Document).Assembly, typeof(ReadXMLHelper).Assembly })
+            {
+                using (Stream stream = program.GetManifestResourceStream(program.GetName().Name + ".g.resources"))
+                using (ResourceReader reader = new ResourceReader(stream))
+                {
+                    string[] names = reader.Cast<System.Collections.DictionaryEntry>().Select(entry => (string)entry.Key).ToArray();
+                    Assert.Contains("mainwindow.baml", names);
+                }
+            }
         }
     }
 }

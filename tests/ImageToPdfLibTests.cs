@@ -79,6 +79,27 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void MergePdfsPutsEachImageOnAPageAndAddsThePageRangeOfAPdf()
+        {
+            List<MergingSource> sources = new List<MergingSource>();
+            foreach (System.Drawing.Imaging.ImageFormat format in new[] { System.Drawing.Imaging.ImageFormat.Jpeg, System.Drawing.Imaging.ImageFormat.Png })
+            {
+                string image = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + "." + format.ToString().ToLowerInvariant());
+                using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(200, 100))
+                {
+                    bitmap.Save(image, format);
+                }
+                sources.Add(new MergingSource { filename = image });
+            }
+            sources.Add(new MergingSource { filename = MakePdf(4), startPage = 2, endPage = 3 });
+            string output = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".pdf");
+
+            PdfMerger.MergePDFs(sources, output, false, new System.Drawing.Font("Arial", 10), 90, true);
+
+            Assert.Equal(4, PdfMerger.GetPageCount(output));
+        }
+
+        [Fact]
         public void SkewOfTiltedLinesIsMeasuredOnTheEightBitCopy()
         {
             using (System.Drawing.Bitmap page = new System.Drawing.Bitmap(400, 300))
