@@ -60,19 +60,16 @@ namespace CaldaZa
                 Underline = true
             };
 
-            // The handler is attached only to the instance created here. A model assigned later
-            // through the property is applied once but its own changes are not followed.
-            FormattedText.PropertyChanged += FormattedText_PropertyChanged;
-
             // UpdateSelectedColor and UpdateUnderline read FormattedText without a null check, so
             // the model must be set before any UpdateSelection call.
             this.UpdateSelection();
         }
 
         /// <summary>
-        /// Any single model change re-applies the whole model. Writing textBox1.Text raises
-        /// TextChanged, which writes the same text back; the model setters skip equal values, so
-        /// this ends.
+        /// OnFormattedTextPropertyChanged attaches this to each model that FormattedText takes and
+        /// detaches it from the one before. Any single model change re-applies the whole model.
+        /// Writing textBox1.Text raises TextChanged, which writes the same text back; the model
+        /// setters skip equal values, so this ends.
         /// </summary>
         private void FormattedText_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
@@ -114,6 +111,10 @@ namespace CaldaZa
         private void UpdateSelectedFontFamily()
         {
             FontFamily family = this.textBox1.FontFamily;
+            // In PDF14 mode the list holds the PDF names, which the model stores, while the text
+            // box shows an installed look-alike.
+            if (PDF14Fonts && FormattedText != null && !string.IsNullOrEmpty(FormattedText.FontFamily))
+                family = new FontFamily(FormattedText.FontFamily);
             // SelectedItem is matched by FontFamily equality, so a family that is not in the list
             // leaves the selection unchanged.
             if (family != null)
@@ -183,7 +184,12 @@ namespace CaldaZa
             FormattedTextBox formattedText = source as FormattedTextBox;
             if (formattedText != null)
             {
+                RallavexFormattedText oldFormat = (RallavexFormattedText)e.OldValue;
                 RallavexFormattedText newFormat = (RallavexFormattedText)e.NewValue;
+                if (oldFormat != null)
+                    oldFormat.PropertyChanged -= formattedText.FormattedText_PropertyChanged;
+                if (newFormat != null)
+                    newFormat.PropertyChanged += formattedText.FormattedText_PropertyChanged;
                 formattedText.UpdateFromFormattedText(newFormat);
             }
         }
@@ -203,32 +209,36 @@ namespace CaldaZa
                     this.textBox1.FontFamily = new FontFamily("Arial");
                 else
                 {
-                    // In PDF14 mode the text box gets the standard PDF name, and any name that is
-                    // not mapped shows as Arial. The model keeps the name it was given, for
-                    // example "Courier New" stays "Courier New" while the box shows Courier.
+                    // In PDF14 mode the model gets the standard PDF name and the text box an
+                    // installed look-alike, as on the toolbar; a name that is not mapped becomes
+                    // Helvetica and shows as Arial. For example "Courier New" becomes "Courier" in
+                    // the model while the box shows Courier New.
                     if(PDF14Fonts)
                     {
                        
                         FontFamily convertedFont = new FontFamily("Arial");
+                        string pdfFont = "Helvetica";
                         if (newFormat.FontFamily.ToString().Equals("Arial") ||
                             newFormat.FontFamily.ToString().Equals("Helvetica"))
                         {
-                            convertedFont = new FontFamily("Helvetica");
+                            convertedFont = new FontFamily("Arial");
 
                         }
                         else if (newFormat.FontFamily.ToString().Equals("Courier New") ||
                             newFormat.FontFamily.ToString().Equals("Courier"))
                         {
-                            convertedFont = new FontFamily("Courier");
+                            convertedFont = new FontFamily("Courier New");
+                            pdfFont = "Courier";
                         }
                         else if (newFormat.FontFamily.ToString().Equals("Times New Roman") ||
                             newFormat.FontFamily.ToString().Equals("Times"))
                         {
-                            convertedFont = new FontFamily("Times");
+                            convertedFont = new FontFamily("Times New Roman");
+                            pdfFont = "Times";
                         }
 
                         if(FormattedText != null)
-                            FormattedText.FontFamily = newFormat.FontFamily.ToString();
+                            FormattedText.FontFamily = pdfFont;
                         this.textBox1.FontFamily = convertedFont;
                     }
                     else
@@ -239,10 +249,9 @@ namespace CaldaZa
                 this.textBox1.FontStyle = newFormat.FontStyle;
                 this.textBox1.TextAlignment = newFormat.Alignment;
                
-                // The foreground is reset to black here, and UpdateSelection then sets the colour
-                // picker from the model, whose change event applies the model colour to the text
-                // box.
-                this.textBox1.Foreground = new SolidColorBrush(Colors.Black);
+                // The text box takes the model colour here, as the picker raises no change event
+                // when UpdateSelection sets the colour it already holds.
+                this.textBox1.Foreground = new SolidColorBrush(newFormat.ForegroundColor);
 
                 // UpdateSelection below applies the underline again from the bound model through
                 // UpdateUnderline.
@@ -278,15 +287,16 @@ namespace CaldaZa
 
         public bool PDF14Fonts { get { return (bool)GetValue(PDF14FontsProperty); } set { SetValue(PDF14FontsProperty, value); } }
         /// <summary>
-        /// The list is replaced whatever the new value is, so setting the property back to false
-        /// still leaves the three PDF families.
+        /// True lists the three PDF families; setting the property back to false lists the installed
+        /// families again.
         /// </summary>
         private static void OnPDF14FontsPropertyChanged(DependencyObject source, DependencyPropertyChangedEventArgs e)
         {
             FormattedTextBox formattedText = source as FormattedTextBox;
             if (formattedText != null)
             {
-                formattedText._cmbFontFamilies.ItemsSource = FontUtils.PDF14Families;
+                formattedText._cmbFontFamilies.ItemsSource = (bool)e.NewValue ? FontUtils.PDF14Families
+                    : FontUtils.Families.OrderBy(fontFamily => fontFamily.Source);
             }
         }
 
@@ -489,7 +499,7 @@ namespace CaldaZa
                 }
                 // Parsing uses the current culture. Values above MaxFontSize are clamped in both
                 // the model and the text box, for example "40000" becomes 35791.
-                if (double.TryParse(value, out parsed))
+                if (double.TryParse(value, out parsed) && parsed > 0)
                 {
                     if (parsed <= Misc.Definitions.MaxFontSize)
                     {
@@ -520,8 +530,8 @@ namespace CaldaZa
                 }
                 else
                 {
-                    // Unparsable text goes back to the size the text box already has, and the
-                    // model is set to match.
+                    // Unparsable text, zero or a negative size goes back to the size the text box
+                    // already has, and the model is set to match.
                     if(FormattedText != null)
                         FormattedText.FontSize = textBox1.FontSize;
                     comboBoxFontSizes.Text = textBox1.FontSize.ToString();

@@ -88,20 +88,33 @@ namespace Peldevio.ApplicationFramework.Tools.RunTimeFXTestTool
         protected override void Stop()
         {
             // Each host is closed only if it was created, which covers a Run that returned early
-            // or stopped at a busy address. Each close waits up to one second.
+            // or stopped at a busy address. Each close waits up to one second; the host left
+            // faulted by a busy address is aborted.
             base.Stop();
 
 
             if (m_RecipeTestAPIServiceFXHost != null)
-                m_RecipeTestAPIServiceFXHost.Close(TimeSpan.FromSeconds(1));
+                CloseHost(m_RecipeTestAPIServiceFXHost);
             if (m_DynamicsTestAPIServiceFXHost != null)
-                m_DynamicsTestAPIServiceFXHost.Close(TimeSpan.FromSeconds(1));
+                CloseHost(m_DynamicsTestAPIServiceFXHost);
             if (m_SecurityTestAPIServiceFXHost != null)
-                m_SecurityTestAPIServiceFXHost.Close(TimeSpan.FromSeconds(1));
+                CloseHost(m_SecurityTestAPIServiceFXHost);
             if (m_SymbolTestAPIServiceFXHost != null)
-                m_SymbolTestAPIServiceFXHost.Close(TimeSpan.FromSeconds(1));
+                CloseHost(m_SymbolTestAPIServiceFXHost);
             if (m_SchedulerTestAPIServiceFXHost != null)
-                m_SchedulerTestAPIServiceFXHost.Close(TimeSpan.FromSeconds(1));
+                CloseHost(m_SchedulerTestAPIServiceFXHost);
+        }
+
+        /// <summary>
+        /// Closing a faulted host throws, which would leave the hosts after it open, so a faulted
+        /// host is aborted instead.
+        /// </summary>
+        private static void CloseHost(ServiceHost host)
+        {
+            if (host.State == CommunicationState.Faulted)
+                host.Abort();
+            else
+                host.Close(TimeSpan.FromSeconds(1));
         }
 
 

@@ -120,98 +120,107 @@ namespace RennoVo.BL
             {
                 pdfReader = new iTextSharp.text.pdf.PdfReader(sourceFile);
             }
-            // The output stream is owned by the stamper and released by Close at the end. An
-            // exception before that point leaves it open.
-            iTextSharp.text.pdf.PdfStamper pdfStamper = new iTextSharp.text.pdf.PdfStamper(pdfReader, new System.IO.FileStream(destinationFile, FileMode.Create, FileAccess.ReadWrite));
-
-            iTextSharp.text.Font font = CreateITextEmbeddedFont(this.FormattedText);
-
-            int pageCount = pdfReader.NumberOfPages;
-            // The last page number shifted by the offset. With 20 pages and offset 4, {lastpage}
-            // becomes 24 while {pagecount} stays 20.
-            int lastPageNumber = pageCount + this.NumberingOffset;
-
-            // If StartPage is past the end, nothing is stamped, but the stamper is still closed,
-            // so an unchanged copy is written to the destination.
-            if (this.StartPage <= pageCount)
+            // The output stream is owned by the stamper and released by Close at the end. When an
+            // exception comes first, the finally block releases the stream and the reader.
+            System.IO.FileStream destinationStream = new System.IO.FileStream(destinationFile, FileMode.Create, FileAccess.ReadWrite);
+            try
             {
-                int lastAppliedPageNumber = StartPage;
-                // A nonzero EndPage is used as given, so it has to stay within pageCount for
-                // GetOverContent and GetPageSize to find the page.
-                int endPage = (this.EndPage == 0 ? pageCount : this.EndPage);
-                // Pages are 1-based. EndPage 0 means "up to the last page". NumberingInterval must
-                // be at least 1, or the counter never advances.
-                for (int i = this.StartPage; i <= endPage; i += this.NumberingInterval)
+                iTextSharp.text.pdf.PdfStamper pdfStamper = new iTextSharp.text.pdf.PdfStamper(pdfReader, destinationStream);
+
+                iTextSharp.text.Font font = CreateITextEmbeddedFont(this.FormattedText);
+
+                int pageCount = pdfReader.NumberOfPages;
+                // The last page number shifted by the offset. With 20 pages and offset 4, {lastpage}
+                // becomes 24 while {pagecount} stays 20.
+                int lastPageNumber = pageCount + this.NumberingOffset;
+
+                // If StartPage is past the end, nothing is stamped, but the stamper is still closed,
+                // so an unchanged copy is written to the destination.
+                if (this.StartPage <= pageCount)
                 {
-                    iTextSharp.text.pdf.PdfContentByte cb = pdfStamper.GetOverContent(i);                    
-                    iTextSharp.text.Rectangle rect = pdfReader.GetPageSize(i);
-                    int rotation = pdfReader.GetPageRotation(i);
-                    float width = rect.Width;
-                    float height = rect.Height;
-                    // GetPageSize returns the unrotated box, so width and height are swapped on
-                    // sideways pages. Without this, the position would be computed against the
-                    // wrong edges.
-                    if (rotation == 90 || rotation == 270)
+                    int lastAppliedPageNumber = StartPage;
+                    // An EndPage past pageCount is taken as the last page, so GetOverContent and
+                    // GetPageSize always find the page.
+                    int endPage = (this.EndPage == 0 || this.EndPage > pageCount ? pageCount : this.EndPage);
+                    // Pages are 1-based. EndPage 0 means "up to the last page". NumberingInterval must
+                    // be at least 1, or the counter never advances.
+                    for (int i = this.StartPage; i <= endPage; i += this.NumberingInterval)
                     {
-                        // Swap width and height if the page is rotated
-                        width = rect.Height;
-                        height = rect.Width;
+                        iTextSharp.text.pdf.PdfContentByte cb = pdfStamper.GetOverContent(i);                    
+                        iTextSharp.text.Rectangle rect = pdfReader.GetPageSize(i);
+                        int rotation = pdfReader.GetPageRotation(i);
+                        float width = rect.Width;
+                        float height = rect.Height;
+                        // GetPageSize returns the unrotated box, so width and height are swapped on
+                        // sideways pages. Without this, the position would be computed against the
+                        // wrong edges.
+                        if (rotation == 90 || rotation == 270)
+                        {
+                            // Swap width and height if the page is rotated
+                            width = rect.Height;
+                            height = rect.Width;
+                        }
+                        // create text
+                        string text = this.FormattedText.Text;
+
+                        // The stamped number follows the loop's own counter rather than the page
+                        // index, plus the offset. With StartPage 3, interval 2 and offset 10, page 3
+                        // shows 13 and page 5 shows 15.
+                        int realPagenumber = lastAppliedPageNumber + this.NumberingOffset;
+                        // String.Replace is ordinal and case-sensitive, so placeholders must match the
+                        // Definitions strings exactly. Each Replace covers every occurrence in the
+                        // text.
+                        text = text.Replace(Definitions.PageNumberPlaceholder, ConvertPageNumberToString(realPagenumber));
+                        // The page count comes from the reader, unaffected by offset, interval or
+                        // range, but it still follows the Roman numeral setting.
+                        text = text.Replace(Definitions.PageCountPlaceholder, ConvertPageNumberToString(pageCount));
+                        text = text.Replace(Definitions.LastPagePlaceholder, ConvertPageNumberToString(lastPageNumber));
+                        text = text.Replace(Definitions.TitlePlaceholder, title);
+                        text = text.Replace(Definitions.AuthorPlaceholder, author);
+                        text = text.Replace(Definitions.SubjectPlaceholder, subject);
+                        text = text.Replace(Definitions.KeywordsPlaceholder, keywords);
+
+                        // date fields
+                        text = text.Replace(Definitions.CreationDate, File.GetCreationTime(sourceFile).ToShortDateString());
+                        text = text.Replace(Definitions.CreationDateLong, File.GetCreationTime(sourceFile).ToLongDateString());
+
+                        text = text.Replace(Definitions.ModificationDate, File.GetLastWriteTime(sourceFile).ToShortDateString());
+                        text = text.Replace(Definitions.ModificationDateLong, File.GetLastWriteTime(sourceFile).ToLongDateString());
+
+                        // DateTime.Now is read on every page, so a run that crosses midnight could
+                        // stamp two different dates.
+                        text = text.Replace(Definitions.CurrentDate, DateTime.Now.ToShortDateString());
+                        text = text.Replace(Definitions.CurrentDateLong, DateTime.Now.ToLongDateString());
+
+                        // misc
+                        text = text.Replace(Definitions.FilenamePlaceholder, Path.GetFileName(sourceFile));
+
+                        iTextSharp.text.Phrase phrase = new iTextSharp.text.Phrase(text, font);
+
+                        // Positions are in PDF points measured from the lower left corner of the page.
+                        float x = ComputeXPosition(width, this.MarginX, this.HorizontalAlignment);
+                        float y = ComputeYPosition(height, this.MarginY, this.VerticalAlignment);
+                        int adjustedHorizontalAlignment = ConvertAlignment(this.HorizontalAlignment);
+
+                        // The last argument is the text rotation, always 0 here, so on rotated pages
+                        // the text follows the page's unrotated content axes.
+                        iTextSharp.text.pdf.ColumnText.ShowTextAligned(cb, adjustedHorizontalAlignment, phrase, x, y, 0);
+
+                        // This advances in step with i, so the number shown always equals the page
+                        // index plus the offset.
+                        lastAppliedPageNumber += this.NumberingInterval;
+
                     }
-                    // create text
-                    string text = this.FormattedText.Text;
-
-                    // The stamped number follows the loop's own counter rather than the page
-                    // index, plus the offset. With StartPage 3, interval 2 and offset 10, page 3
-                    // shows 13 and page 5 shows 15.
-                    int realPagenumber = lastAppliedPageNumber + this.NumberingOffset;
-                    // String.Replace is ordinal and case-sensitive, so placeholders must match the
-                    // Definitions strings exactly. Each Replace covers every occurrence in the
-                    // text.
-                    text = text.Replace(Definitions.PageNumberPlaceholder, ConvertPageNumberToString(realPagenumber));
-                    // The page count comes from the reader, unaffected by offset, interval or
-                    // range, but it still follows the Roman numeral setting.
-                    text = text.Replace(Definitions.PageCountPlaceholder, ConvertPageNumberToString(pageCount));
-                    text = text.Replace(Definitions.LastPagePlaceholder, ConvertPageNumberToString(lastPageNumber));
-                    text = text.Replace(Definitions.TitlePlaceholder, title);
-                    text = text.Replace(Definitions.AuthorPlaceholder, author);
-                    text = text.Replace(Definitions.SubjectPlaceholder, subject);
-                    text = text.Replace(Definitions.KeywordsPlaceholder, keywords);
-
-                    // date fields
-                    text = text.Replace(Definitions.CreationDate, File.GetCreationTime(sourceFile).ToShortDateString());
-                    text = text.Replace(Definitions.CreationDateLong, File.GetCreationTime(sourceFile).ToLongDateString());
-
-                    text = text.Replace(Definitions.ModificationDate, File.GetLastWriteTime(sourceFile).ToShortDateString());
-                    text = text.Replace(Definitions.ModificationDateLong, File.GetLastWriteTime(sourceFile).ToLongDateString());
-
-                    // DateTime.Now is read on every page, so a run that crosses midnight could
-                    // stamp two different dates.
-                    text = text.Replace(Definitions.CurrentDate, DateTime.Now.ToShortDateString());
-                    text = text.Replace(Definitions.CurrentDateLong, DateTime.Now.ToLongDateString());
-
-                    // misc
-                    text = text.Replace(Definitions.FilenamePlaceholder, Path.GetFileName(sourceFile));
-
-                    iTextSharp.text.Phrase phrase = new iTextSharp.text.Phrase(text, font);
-
-                    // Positions are in PDF points measured from the lower left corner of the page.
-                    float x = ComputeXPosition(width, this.MarginX, this.HorizontalAlignment);
-                    float y = ComputeYPosition(height, this.MarginY, this.VerticalAlignment);
-                    int adjustedHorizontalAlignment = ConvertAlignment(this.HorizontalAlignment);
-
-                    // The last argument is the text rotation, always 0 here, so on rotated pages
-                    // the text follows the page's unrotated content axes.
-                    iTextSharp.text.pdf.ColumnText.ShowTextAligned(cb, adjustedHorizontalAlignment, phrase, x, y, 0);
-
-                    // This advances in step with i, so the number shown always equals the page
-                    // index plus the offset.
-                    lastAppliedPageNumber += this.NumberingInterval;
-
                 }
-            }
 
-            // close Documents
-            pdfStamper.Close();
+                // close Documents
+                pdfStamper.Close();
+            }
+            finally
+            {
+                destinationStream.Close();
+                pdfReader.Close();
+            }
         }
 
         private string ConvertPageNumberToString(int pageNumber)

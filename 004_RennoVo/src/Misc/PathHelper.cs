@@ -7,9 +7,9 @@ namespace RennoVo.Misc
     {
         public static String GetTempFileNameWithExtension(string extension)
         {
-            // GetTempFileName also creates an empty .tmp file under that name. Only its base name
-            // is reused here, with the requested extension in the system temp folder.
-            return System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetFileNameWithoutExtension(System.IO.Path.GetTempFileName()) + extension);
+            // A random base name with the requested extension in the system temp folder. No file
+            // is created under it.
+            return System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetFileNameWithoutExtension(System.IO.Path.GetRandomFileName()) + extension);
         }
 
         public static string GetApplicationDataPath()

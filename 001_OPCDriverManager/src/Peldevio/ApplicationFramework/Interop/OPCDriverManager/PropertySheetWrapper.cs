@@ -81,9 +81,11 @@ namespace Peldevio.ApplicationFramework.Interop.OPCDriverManager
 
             // The dialog is modal, so this call blocks until the property sheet closes.
             ShowModalInternal(driverUntPtr);
+            // Gives back the reference that GetIUnknownForObject added.
+            Marshal.Release(driverIntPtr);
 
-            // Drops this wrapper's reference to the driver after the dialog, leaving the caller's
-            // object released for later use. Only a COM driver has a runtime wrapper to release.
+            // Takes back the count that ShowModalInternal's GetObjectForIUnknown added to the caller's
+            // runtime wrapper, so the caller's driver stays usable. Only a COM driver has such a wrapper.
             if (Marshal.IsComObject(m_Driver))
                 Marshal.ReleaseComObject(m_Driver);
 
