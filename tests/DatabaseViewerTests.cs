@@ -1,7 +1,11 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Text;
 using System.Windows.Forms;
 using Mono.Data.Sqlite;
 using NPOI.HSSF.UserModel;
@@ -157,6 +161,65 @@ namespace Enterprise.Tests
             drag("OnDragDrop", copy);
 
             Assert.Equal("Imported database: " + copy, ((StatusStrip)viewer.Controls["m_StatusStrip"]).Items[0].Text);
+        }
+
+        [DllImport("libc")]
+        private static extern int readlink(string path, byte[] buffer, int size);
+
+        private static int OpenHandles(string file)
+        {
+            byte[] buffer = new byte[4096];
+            return Directory.GetFiles("/proc/self/fd").Count(fd =>
+            {
+                int length = readlink(fd, buffer, buffer.Length);
+                return length > 0 && Encoding.UTF8.GetString(buffer, 0, length) == file;
+            });
+        }
+
+        [Fact]
+        public void DisposingAnImporterClosesItsDatabaseFile()
+        {
+            int before = OpenHandles(database);
+            IDatabaseImporter importer = new SDFDatabaseImporter(database);
+            Assert.Equal(new[] { "Customers", "Orders" }, importer.TableNames);
+            Assert.Equal(before + 1, OpenHandles(database));
+
+            importer.Dispose();
+            Assert.Equal(before, OpenHandles(database));
+        }
+
+        [Fact]
+        public void ASqlServerConnectionFailureIsReportedAndTheWizardStaysOpen()
+        {
+            // A server on this machine that hangs up at once, so the connection fails without a wait.
+            TcpListener server = new TcpListener(IPAddress.Loopback, 0);
+            server.Start();
+            server.BeginAcceptTcpClient(r => server.EndAcceptTcpClient(r).Close(), null);
+            DatabaseExportDialog dialog = new DatabaseExportDialog(viewer) { SdfFilePath = database };
+            dialog.Show();
+            dialog.ExportToSQL();
+            Control page = dialog.Controls[0];
+            page.Controls["m_DataBaseNameTextBox"].Text = "Exported";
+            page.Controls["m_SQLServerTextBox"].Text = "localhost," + ((IPEndPoint)server.LocalEndpoint).Port;
+            int boxes = 0;
+            Timer closer = new Timer { Interval = 200 };
+            closer.Tick += (s, e) =>
+            {
+                foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f != dialog && f != form).ToList())
+                {
+                    boxes++;
+                    box.Close();
+                }
+            };
+            closer.Start();
+            ((Button)page.Controls["m_OKButton"]).PerformClick();
+            closer.Stop();
+
+            server.Stop();
+
+            Assert.Equal(1, boxes);
+            Assert.True(dialog.Visible);
+            dialog.Close();
         }
 
         [Fact]

@@ -49,7 +49,11 @@ namespace Peldevio.ApplicationFramework.Applications.DatabaseViewer
         /// </summary>
         private void ResetGrid()
         {
+            // The previous result set is released once the grid lets go of it.
+            IDisposable previous = m_GridControl.DataSource as IDisposable;
             m_GridControl.DataSource = null;
+            if (previous != null)
+                previous.Dispose();
             m_GridControl.Views[0].PopulateColumns();
         }
 
@@ -239,6 +243,7 @@ namespace Peldevio.ApplicationFramework.Applications.DatabaseViewer
                 {
                     // Dates show as four-digit year, month, day and 24-hour time, instead of the
                     // culture's short format.
+                    view.Bands[0].Columns[columnIdx].DisplayFormat.FormatType = DevExpress.Utils.FormatType.DateTime;
                     view.Bands[0].Columns[columnIdx].DisplayFormat.FormatString = "yyyy-MM-dd HH:mm:ss";
                     view.Bands[0].Columns[columnIdx].BestFit();
                 }

@@ -83,7 +83,7 @@ namespace Peldevio.ApplicationFramework.Applications.DatabaseViewer
       /// <returns></returns>
       protected SqlCeResultSet GetTableContents(string tableName)
       {
-         return RunQuery("SELECT * FROM " + tableName);
+         return RunQuery("SELECT * FROM [" + tableName.Replace("]", "]]") + "]");
       }
       #endregion
 
@@ -136,11 +136,17 @@ namespace Peldevio.ApplicationFramework.Applications.DatabaseViewer
                         // The SQL Server export uses this name both for the new table and as the
                         // bulk copy destination.
                         databaseTable.TableName = tableName;
-                        adapter.Fill(databaseTable);
+                        try
+                        {
+                           adapter.Fill(databaseTable);
+                        }
+                        finally
+                        {
+                           adapter.Dispose();
+                        }
                 // The names come from INFORMATION_SCHEMA.TABLES, so they are unique within the
                 // file and Add does not meet a duplicate key.
                 tables.Add(tableName, databaseTable);
-                adapter.Dispose();
                      }
                      return tables;
                   }
@@ -199,6 +205,8 @@ namespace Peldevio.ApplicationFramework.Applications.DatabaseViewer
 
       void IDisposable.Dispose()
       {               
+         m_Connection.Dispose();
+         m_Engine.Dispose();
             }
 
       #endregion

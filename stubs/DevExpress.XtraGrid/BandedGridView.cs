@@ -2,6 +2,7 @@
 // its options applied to the DataGridView of the GridControl.
 using System.Collections.Generic;
 using System.Windows.Forms;
+using DevExpress.Utils;
 using DevExpress.XtraGrid.Views.Base;
 
 namespace DevExpress.XtraGrid.Views.BandedGrid
@@ -120,10 +121,23 @@ namespace DevExpress.XtraGrid.Views.BandedGrid
             this.column = column;
         }
 
+        // The column keeps both settings; as in the grid it stands for, the format string applies only
+        // once a format type is set.
+        public FormatType FormatType
+        {
+            get { return column.Tag is FormatType ? (FormatType)column.Tag : FormatType.None; }
+            set { column.Tag = value; Apply(); }
+        }
+
         public string FormatString
         {
-            get { return column.DefaultCellStyle.Format; }
-            set { column.DefaultCellStyle.Format = value; }
+            get { return column.DefaultCellStyle.Tag as string ?? ""; }
+            set { column.DefaultCellStyle.Tag = value; Apply(); }
+        }
+
+        private void Apply()
+        {
+            column.DefaultCellStyle.Format = FormatType == FormatType.None ? "" : FormatString;
         }
     }
 
@@ -154,5 +168,14 @@ namespace DevExpress.XtraGrid.Views.BandedGrid
         public bool ShowBands { get; set; }
 
         public bool ShowGroupPanel { get; set; }
+    }
+}
+
+namespace DevExpress.Utils
+{
+    public enum FormatType
+    {
+        None,
+        DateTime
     }
 }

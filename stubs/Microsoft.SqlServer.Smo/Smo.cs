@@ -170,6 +170,8 @@ namespace Microsoft.SqlServer.Management.Smo
             return new DataType("decimal(" + precision + ", " + scale + ")");
         }
 
+        public static DataType NVarCharMax { get { return new DataType("nvarchar(max)"); } }
+
         public static DataType VarChar(int maxLength)
         {
             return new DataType("varchar(" + maxLength + ")");

@@ -58,19 +58,22 @@ namespace Peldevio.ApplicationFramework.Applications.DatabaseViewer.ExportWizard
         /// </summary>
         private void ExportToExcel()
         {
-            System.Windows.Forms.FileDialog dialog = new System.Windows.Forms.SaveFileDialog();
-            dialog.Title = "Export to";
-            // The .xls filter matches the spreadsheet format the grid writes with ExportToXls.
-            dialog.Filter = ExcelFileFilterString;
-
-            System.Windows.Forms.DialogResult result = dialog.ShowDialog();
-
-            if (result != System.Windows.Forms.DialogResult.OK)
+            using (System.Windows.Forms.FileDialog dialog = new System.Windows.Forms.SaveFileDialog())
             {
-                m_DatabaseExportDialog.CloseExportDialog();
-            }
+                dialog.Title = "Export to";
+                // The .xls filter matches the spreadsheet format the grid writes with ExportToXls.
+                dialog.Filter = ExcelFileFilterString;
 
-            m_DatabaseExportDialog.ExportToExcel(dialog.FileName);
+                System.Windows.Forms.DialogResult result = dialog.ShowDialog();
+
+                if (result != System.Windows.Forms.DialogResult.OK)
+                {
+                    m_DatabaseExportDialog.CloseExportDialog();
+                    return;
+                }
+
+                m_DatabaseExportDialog.ExportToExcel(dialog.FileName);
+            }
         }
         #endregion
     }

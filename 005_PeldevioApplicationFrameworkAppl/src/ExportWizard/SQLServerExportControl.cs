@@ -33,20 +33,22 @@ namespace Peldevio.ApplicationFramework.Applications.DatabaseViewer.ExportWizard
         /// <summary>
         /// Imports the data from Sdf database into SQL Server.
         /// </summary>
-        private void CreateDatabaseAndCopyData()
+        /// <returns>False when the server or the new database could not be had, so the user can
+        /// change the input; true once the export ran, whatever its outcome.</returns>
+        private bool CreateDatabaseAndCopyData()
         {
             //Gets the server.
             Server server = GetServerReference();
             // A null server means the failure was already shown to the user, so nothing more is
             // reported here.
             if (server == null)
-                return;
+                return false;
             //Creates the database.
             Database database = CreateNewDatabase(server);
             // A null result means the name is taken or creation failed, and the user has already
             // been told.
             if (database == null)
-                return;
+                return false;
             try
             {
                 // The constructor opens the .sdf file. If that fails it shows its own message and
@@ -62,14 +64,14 @@ namespace Peldevio.ApplicationFramework.Applications.DatabaseViewer.ExportWizard
                 //Creates the table.
                 CreateTableAndInsertData(database, databaseTable);
                 }
-                // Bulk copy errors are caught inside InsertDataInTable, so they never reach the
-                // catch below.
+                // A failed bulk copy is rethrown by InsertDataInTable and shown by the catch below.
                 MessageBox.Show("Export successful!");
             }
             catch (Exception exc)
             {
                 MessageBox.Show("Problems to export database to SQL Server : " + exc.Message);
             }
+            return true;
         }
 
         /// <summary>
@@ -83,8 +85,8 @@ namespace Peldevio.ApplicationFramework.Applications.DatabaseViewer.ExportWizard
             try
             {
                 sqlConntection = new SqlConnection(connectionString);
-                // Building the SMO objects is not the same as the explicit Open done by
-                // OnTestConnectionButtonClick.
+                // Opened here, so wrong credentials or an unreachable server are reported below.
+                sqlConntection.Open();
                 return new Server(new ServerConnection(sqlConntection));
             }
             catch (Exception exc)
@@ -141,6 +143,7 @@ namespace Peldevio.ApplicationFramework.Applications.DatabaseViewer.ExportWizard
             catch (Exception exc)
             {
                 MessageBox.Show(exc.Message);
+                return null;
             }           
             return database;
         }
@@ -194,6 +197,7 @@ namespace Peldevio.ApplicationFramework.Applications.DatabaseViewer.ExportWizard
                     catch (Exception exc)
                     {
                         Console.WriteLine(exc.Message);
+                        throw;
                     }
                     destinationConnection.Close();
                 }
@@ -218,7 +222,7 @@ namespace Peldevio.ApplicationFramework.Applications.DatabaseViewer.ExportWizard
                 case "System.Guid":
                     return DataType.UniqueIdentifier;
                 case "System.String":
-                    return DataType.VarChar(250);
+                    return DataType.NVarCharMax;
                 case "System.Int16":
                 // Int16 values are widened to int.
                 case "System.Int32":
@@ -251,10 +255,11 @@ namespace Peldevio.ApplicationFramework.Applications.DatabaseViewer.ExportWizard
                 MessageBox.Show("Database name cannot be empty!");
                 return;
             }
-            CreateDatabaseAndCopyData();
-            // The dialog closes whatever the outcome, because every failure has already been shown
-            // in a message box.
-            m_DatabaseExportDialog.CloseExportDialog();
+            // The dialog stays open when the server or the new database could not be had, so the
+            // user can change the input; otherwise it closes, every failure having been shown in a
+            // message box.
+            if (CreateDatabaseAndCopyData())
+                m_DatabaseExportDialog.CloseExportDialog();
         }
 
         /// <summary>
