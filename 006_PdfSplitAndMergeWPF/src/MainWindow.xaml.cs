@@ -35,7 +35,8 @@ namespace PdfSplitAndMergeWPF
 
             mainWindowViewModel = (MainWindowViewModel)this.FindResource("MainWindowViewModel");
             mainWindowViewModel.PageViewModel = (PageViewModel)this.FindResource("PageViewModel");
-            mainWindowViewModel.ParentHandle = new WindowInteropHelper(Application.Current.MainWindow).Handle;
+            // The native window does not exist yet in the constructor, so it is created here.
+            mainWindowViewModel.ParentHandle = new WindowInteropHelper(Application.Current.MainWindow).EnsureHandle();
 
             if (System.Environment.OSVersion.Version.Major < 6 || !NonClientRegionAPI.DwmIsCompositionEnabled())
             {
@@ -151,6 +152,7 @@ namespace PdfSplitAndMergeWPF
                     System.Drawing.Graphics grfx = System.Drawing.Graphics.FromHwnd(windowHandle);
                     float dpiX = grfx.DpiX;
                     float dpiY = grfx.DpiY;
+                    grfx.Dispose();
 
                     NonClientRegionAPI.MARGINS margins = new NonClientRegionAPI.MARGINS();
                     margins.cxLeftWidth = Convert.ToInt32(0 * (dpiX / 96));

@@ -44,6 +44,7 @@ namespace ElvoZa
                         CurrentLanguage = "en-US";
                     }
                 }
+                registryKey.Close();
             }
 
             // Localized resource strings are looked up in this culture from now on.

@@ -130,6 +130,7 @@ namespace PdfSplitAndMergeWPF.ViewModel
             PageOrientation = settings.OrientationIsPortrait ? PageOrientation.Portrait : PageOrientation.Landscape;
             SinglePDFFileIsChecked = settings.SaveSinglePDFFile;
             MaxFileSize = settings.MaxFileSize;
+            AlwaysSaveAs = settings.AlwaysSaveAs;
 
             ProgressBarValue = 0;
             ProgressBarIsVisible = false;
@@ -489,9 +490,9 @@ namespace PdfSplitAndMergeWPF.ViewModel
             }
             set
             {
-                if (value && !CurrentViewIsPDFOptions)
+                if (value && !CurrentViewIsPageViewNoPageSize)
                 {
-                    CurrentView = EView.PDFOptions;
+                    CurrentView = EView.PageView;
                 }
             }
         }
@@ -504,9 +505,9 @@ namespace PdfSplitAndMergeWPF.ViewModel
             }
             set
             {
-                if (value && !CurrentViewIsPageView)
+                if (value && !CurrentViewIsPDFOptions)
                 {
-                    CurrentView = EView.PageView;
+                    CurrentView = EView.PDFOptions;
                 }
             }
         }
@@ -1301,6 +1302,9 @@ namespace PdfSplitAndMergeWPF.ViewModel
                         }
                         if (lastSelectedIndex < Images.Count)
                         {
+                            // The image that moved into the slot is selected even though the index
+                            // stays the same, so the setter is made to see a change.
+                            _imagesSelectedIndex = -1;
                             ImagesSelectedIndex = lastSelectedIndex;
                         }
                         else if (Images.Count > 0)
@@ -1435,8 +1439,11 @@ namespace PdfSplitAndMergeWPF.ViewModel
                     // The image is reduced to 8 bpp at thumbnail size before measuring the skew
                     // angle. The result is only shown to the user, and the image itself is not
                     // changed.
-                    System.Drawing.Bitmap bmp = ImageToPDFLib.ImageUtilities.BitmapTo8Bpp(new System.Drawing.Bitmap(this.Images[ImagesSelectedIndex].ImagePreviewFullPath), (int)Images[ImagesSelectedIndex].Thumbnail.Width,(int)Images[ImagesSelectedIndex].Thumbnail.Height);
+                    System.Drawing.Bitmap source = new System.Drawing.Bitmap(this.Images[ImagesSelectedIndex].ImagePreviewFullPath);
+                    System.Drawing.Bitmap bmp = ImageToPDFLib.ImageUtilities.BitmapTo8Bpp(source, (int)Images[ImagesSelectedIndex].Thumbnail.Width,(int)Images[ImagesSelectedIndex].Thumbnail.Height);
                     double angle = ImageToPDFLib.ImageUtilities.GetSkewAngle(bmp);
+                    bmp.Dispose();
+                    source.Dispose();
                     MessageBox.Show("Skew angle: "+angle);
                 }
             }
@@ -2571,14 +2578,15 @@ namespace PdfSplitAndMergeWPF.ViewModel
         /// <summary>
         /// Moves the selection one step forward without raising any change notifications and
         /// without the zoom reset of the ImagesSelectedIndex setter. It does nothing at the last
-        /// item.
+        /// item, and selects the first one when none is selected.
         /// </summary>
         internal void SelectNext()
         {
             if (this.ImagesSelectedIndex < this.Images.Count - 1)
             {
                 int oldIndex = this.ImagesSelectedIndex;
-                Images[oldIndex].IsSelected = false;
+                if (oldIndex >= 0)
+                    Images[oldIndex].IsSelected = false;
                 Images[oldIndex+1].IsSelected = true;
                 _imagesSelectedIndex = oldIndex + 1;
             }

@@ -64,11 +64,11 @@ namespace PdfSplitAndMergeWPF.ViewModel
             if (showDialog.HasValue && showDialog.Value)
             {
                 XmlSerializer deserializer = new XmlSerializer(typeof(PdfDocumentInfo));
-                // The stream is opened before the try block, so a failure to open the file is not
-                // caught by the handler below.
-                using (FileStream fileStream = new FileStream(openFileDialog1.FileName, FileMode.Open))
+                // The stream is opened inside the try block, so a file that cannot be opened is
+                // reported by the handler below as well.
+                try
                 {
-                    try
+                    using (FileStream fileStream = new FileStream(openFileDialog1.FileName, FileMode.Open))
                     {
                         // DTDs are refused and no resolver is set, so the file cannot pull in
                         // external entities or other documents.
@@ -80,13 +80,13 @@ namespace PdfSplitAndMergeWPF.ViewModel
                             this.PdfDocumentInfo = (PdfDocumentInfo)deserializer.Deserialize(xmlReader);
                         }
                     }
-                    catch (Exception ex)
-                    {
-                        NLogger.Instance.Log(Resources.Strings.ErrorWhileOpeningMetadataFile + ", Exception: " + ex.Message, LogType.ERROR);
-                        NLogger.Instance.Log(ex.StackTrace, LogType.DEBUG);
-                        MessageBox.Show(Resources.Strings.ErrorWhileOpeningMetadataFile, Resources.Strings.Error,
-                            MessageBoxButton.OK, MessageBoxImage.Error);
-                    }
+                }
+                catch (Exception ex)
+                {
+                    NLogger.Instance.Log(Resources.Strings.ErrorWhileOpeningMetadataFile + ", Exception: " + ex.Message, LogType.ERROR);
+                    NLogger.Instance.Log(ex.StackTrace, LogType.DEBUG);
+                    MessageBox.Show(Resources.Strings.ErrorWhileOpeningMetadataFile, Resources.Strings.Error,
+                        MessageBoxButton.OK, MessageBoxImage.Error);
                 }
             }
         }

@@ -71,10 +71,10 @@ namespace PdfSplitAndMergeWPF.ViewModel
 
             result.Clear();
             // Each image reports progress twice, so each half gets 100 / count / 2; with 8 images
-            // that is 6.25, cast to 6 when added. With no images the loop never runs and the
-            // division result is unused.
+            // that is 6.25, summed as it is and cast only when reported. With no images the loop
+            // never runs and the division result is unused.
             double percentageOfTaskDonePerBitmap = 100.0 / Images.Count / 2;
-            int percentageComplete = 0;
+            double percentageComplete = 0;
 
             // Each pass builds one page; with 3 columns and 2 rows, pages start at images 0, 6, 12
             // and so on.
@@ -91,6 +91,7 @@ namespace PdfSplitAndMergeWPF.ViewModel
                 System.Drawing.Color bkColor = System.Drawing.Color.FromArgb(PageBackgroundColor.R, PageBackgroundColor.G, PageBackgroundColor.B);
                 System.Drawing.Brush brush = new SolidBrush(bkColor);
                 g.FillRectangle(brush, 0, 0, pageWidth, pageHeight);
+                brush.Dispose();
                 for (int j = 0; j < Rows; j++)
                 {
                     for (int k = 0; k < Columns; k++)
@@ -103,9 +104,9 @@ namespace PdfSplitAndMergeWPF.ViewModel
                         int index = i + j * Columns + k;
                         if (index < Images.Count)
                         {
-                            percentageComplete += (int)percentageOfTaskDonePerBitmap;
+                            percentageComplete += percentageOfTaskDonePerBitmap;
                             if (!backgroundWorker.CancellationPending)
-                                backgroundWorker.ReportProgress(percentageComplete);
+                                backgroundWorker.ReportProgress((int)percentageComplete);
 
                             double width = pageWidth;
                             double height = pageHeight;
@@ -132,7 +133,7 @@ namespace PdfSplitAndMergeWPF.ViewModel
                                         (int)(singleHeight));
                                 g.DrawRectangle(Pens.LightGray, outerBox);
                             }
-                            percentageComplete += (int)percentageOfTaskDonePerBitmap;
+                            percentageComplete += percentageOfTaskDonePerBitmap;
                             if (backgroundWorker.CancellationPending)
                                 return null;
 
@@ -140,7 +141,7 @@ namespace PdfSplitAndMergeWPF.ViewModel
                             {
                                 try
                                 {
-                                    backgroundWorker.ReportProgress(percentageComplete);
+                                    backgroundWorker.ReportProgress((int)percentageComplete);
                                 }
                                 catch (System.Exception)
                                 { }

@@ -251,26 +251,29 @@ namespace ElvoZa.ViewModel
                     try
                     {
                         // The original is moved into the temp folder before the temp file takes
-                        // its name, so the undo copy exists before the original path is reused. If
-                        // the second move fails, the original stays only under the undo name and
-                        // this document gets no undo entry.
+                        // its name, so the undo copy exists before the original path is reused.
                         File.Move(document.FullPath, undoFilename);
                         File.Move(tempFilename, document.FullPath);
 
                         //Save data for undo
                         document.UndoFilenameFullPath = undoFilename;
                         CanUndo = true;
+
+                        // Only a file whose swap succeeded is named in the success balloon.
+                        if (!modifedFiles.Contains(document.FullPath))
+                            modifedFiles.Add(document.FullPath);
                     }
                     catch (IOException)
                     {
+                        // A failed swap puts the original back under its name and removes the
+                        // edited copy, so the file stays as it was.
+                        if (!File.Exists(document.FullPath) && File.Exists(undoFilename))
+                            File.Move(undoFilename, document.FullPath);
+                        if (File.Exists(tempFilename))
+                            File.Delete(tempFilename);
                         MessageBox.Show(string.Format(Strings.ErrorWhileProcessing, Path.GetFileName(document.FullPath)), Strings.Error, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                     }
                 }
-
-                // The file is listed as modified even when the temp file was not found or the swap
-                // failed, so the success balloon can name files that were not changed.
-                if (!modifedFiles.Contains(document.FullPath))
-                    modifedFiles.Add(document.FullPath);
             }
             catch (Exception ex)
             {
@@ -746,14 +749,22 @@ namespace ElvoZa.ViewModel
                     System.Xml.Serialization.XmlSerializer reader = new System.Xml.Serialization.XmlSerializer(typeof(DocumentTemplate));
 
                     // The template XML is read with DTDs prohibited and no resolver, so a loaded
-                    // file cannot pull in external entities.
-                    using (var file = new System.IO.FileStream(ofd.FileName, FileMode.Open))
-                    using (var xmlReader = System.Xml.XmlReader.Create(file, new System.Xml.XmlReaderSettings { DtdProcessing = System.Xml.DtdProcessing.Prohibit, XmlResolver = null }))
+                    // file cannot pull in external entities. A file that cannot be opened or read
+                    // is reported and the template is kept.
+                    try
                     {
-                        DocumentTemplate loadedMetadata = (DocumentTemplate)reader.Deserialize(xmlReader);
-                        // The loaded values are copied into the existing template instead of
-                        // replacing it, so bindings to DocumentTemplate keep their object.
-                        this.DocumentTemplate.UpdateFrom(loadedMetadata);
+                        using (var file = new System.IO.FileStream(ofd.FileName, FileMode.Open))
+                        using (var xmlReader = System.Xml.XmlReader.Create(file, new System.Xml.XmlReaderSettings { DtdProcessing = System.Xml.DtdProcessing.Prohibit, XmlResolver = null }))
+                        {
+                            DocumentTemplate loadedMetadata = (DocumentTemplate)reader.Deserialize(xmlReader);
+                            // The loaded values are copied into the existing template instead of
+                            // replacing it, so bindings to DocumentTemplate keep their object.
+                            this.DocumentTemplate.UpdateFrom(loadedMetadata);
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        MessageBox.Show(string.Format(Strings.ErrorWhileReadingFile, Path.GetFileName(ofd.FileName)) + "\r\n\r\n" + ex.Message, Strings.Error, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                     }
                 }
             }
