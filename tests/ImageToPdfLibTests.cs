@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
 using DaldaLia.Util;
 using ImageToPDFLib.Misc;
 using ImageToPDFLib.Util;
@@ -16,8 +19,8 @@ namespace Enterprise.Tests
 {
     public class ImageToPdfLibTests
     {
-        // A PDF of blank pages made with PDFsharp; a crop box larger than the page when asked.
-        private static string MakePdf(int pages, bool oversizedCropBox = false)
+        // A PDF of blank pages made with PDFsharp; a crop box larger than the page and a rotation when asked.
+        private static string MakePdf(int pages, bool oversizedCropBox = false, int rotate = 0)
         {
             string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".pdf");
             using (PdfSharp.Pdf.PdfDocument document = new PdfSharp.Pdf.PdfDocument())
@@ -25,6 +28,7 @@ namespace Enterprise.Tests
                 for (int i = 0; i < pages; i++)
                 {
                     PdfPage page = document.AddPage();
+                    page.Rotate = rotate;
                     if (oversizedCropBox)
                     {
                         page.CropBox = new PdfRectangle(new PdfSharp.Drawing.XRect(0, 0, page.Width.Point + 100, page.Height.Point + 100));
@@ -59,6 +63,42 @@ namespace Enterprise.Tests
             PdfSharp.Pdf.PdfDocument rewritten = CompatiblePdfReader.Open(MakePdf(2, true), PdfDocumentOpenMode.Import);
             Assert.Equal(2, rewritten.PageCount);
             Assert.NotNull(rewritten.FullPath);
+        }
+
+        // Where the point (x, y) of the page's own content is seen on page 1 as shown: the content's matrices
+        // ("a b c d e f cm", the last one first), then the page's rotation.
+        private static double[] Shown(PdfReader reader, double x, double y)
+        {
+            foreach (Match cm in Regex.Matches(Encoding.ASCII.GetString(reader.GetPageContent(1)), @"((?:-?[\d.]+ ){6})cm").Cast<Match>().Reverse())
+            {
+                double[] m = cm.Groups[1].Value.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)
+                    .Select(v => double.Parse(v, CultureInfo.InvariantCulture)).ToArray();
+                double shownX = m[0] * x + m[2] * y + m[4];
+                y = m[1] * x + m[3] * y + m[5];
+                x = shownX;
+            }
+            iTextSharp.text.Rectangle box = reader.GetPageSize(1);
+            switch (reader.GetPageRotation(1))
+            {
+                case 90: return new[] { y, box.Width - x };
+                case 180: return new[] { box.Width - x, box.Height - y };
+                case 270: return new[] { box.Height - y, x };
+                default: return new[] { x, y };
+            }
+        }
+
+        [Fact]
+        public void ARewrittenRotatedPageShowsItsContentWhereTheSourceDid()
+        {
+            foreach (int rotate in new[] { 90, 180, 270 })
+            {
+                string source = MakePdf(1, true, rotate);
+                PdfReader rewritten = new PdfReader(CompatiblePdfReader.Open(source, PdfDocumentOpenMode.Import).FullPath);
+
+                double[] expected = Shown(new PdfReader(source), 10, 20), actual = Shown(rewritten, 10, 20);
+                Assert.Equal(expected[0], actual[0], 1);
+                Assert.Equal(expected[1], actual[1], 1);
+            }
         }
 
         [Fact]

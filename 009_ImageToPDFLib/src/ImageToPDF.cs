@@ -93,8 +93,8 @@ namespace ImageToPDFLib
                 // flags are set.
                 backgroundWorker.WorkerReportsProgress = true;
                 backgroundWorker.WorkerSupportsCancellation = true;
-                backgroundWorker.RunWorkerAsync();
                 backgroundWorker.RunWorkerCompleted += backgroundWorker_RunWorkerCompleted;
+                backgroundWorker.RunWorkerAsync();
 
                 return backgroundWorker;
             }
@@ -109,13 +109,15 @@ namespace ImageToPDFLib
 
         /// <summary>
         /// Runs on a thread-pool thread. noGUI is false, so save errors are shown in a message box.
-        /// Exceptions are caught here, so completion is still raised without an error.
+        /// Exceptions are caught here, so completion is still raised without an error; the result
+        /// tells completion whether a PDF was made.
         /// </summary>
         private static void backgroundWorker_DoWork(object sender, DoWorkEventArgs e)
         {
+            e.Result = false;
             try
             {
-                GeneratePDF(_images, _destfile, backgroundWorker, _param, false);
+                e.Result = GeneratePDF(_images, _destfile, backgroundWorker, _param, false);
             }
             catch (Exception ex)
             {
@@ -144,8 +146,9 @@ namespace ImageToPDFLib
                 // Queued on the UI thread, where the dialog was created.
                 Application.Current.Dispatcher.BeginInvoke(r);
 
-                // Only a cancel from the progress dialog sets this flag.
-                if (!generatingHasBeenUserCancelled)
+                // Only a cancel from the progress dialog sets this flag; a run that made no PDF has
+                // nothing to open either.
+                if (!generatingHasBeenUserCancelled && e.Error == null && (bool)e.Result)
                 {
                     if (_param.ShowInViewer)
                     {
@@ -219,7 +222,7 @@ namespace ImageToPDFLib
 
         /// <summary>
         /// Synchronous core; backgroundWorker may be null when called directly. Returns false on
-        /// cancel, when no page was made, or when the save raises an IOException. Each
+        /// cancel, when no page was made, or on an error (an IOException of the save included). Each
         /// ImageModel.Image is rotated in place and disposed after drawing. param.Columns and Rows
         /// are overwritten when the page size is the image size.
         /// </summary>
@@ -327,8 +330,8 @@ namespace ImageToPDFLib
                                 }
                                 else if (!double.IsNaN(param.PageSizeMm.Width))
                                 {
-                                    page.Width = param.PageSizeMm.Width;
-                                    page.Height = param.PageSizeMm.Height;
+                                    page.Width = XUnit.FromMillimeter(param.PageSizeMm.Width);
+                                    page.Height = XUnit.FromMillimeter(param.PageSizeMm.Height);
                                 }
 
                                 // Computed after the page size is final, because margins scale
@@ -546,6 +549,7 @@ namespace ImageToPDFLib
                 NLogger.Instance.Log(@"An error occured: " + ex.Message, LogType.ERROR);
                 NLogger.Instance.Log(ex.StackTrace, LogType.DEBUG);
                 MessageBox.Show(Resources.Strings.ErrorOccured + ": " + ex.Message, Resources.Strings.Error, MessageBoxButton.OK, MessageBoxImage.Error);
+                return false;
             }
             return true;
 
@@ -568,15 +572,16 @@ namespace ImageToPDFLib
 
         /// <summary>
         /// Margins are given in millimetres, measured against param.PageSize with width and height
-        /// swapped when not portrait. Returns zero margins on failure.
+        /// swapped when not portrait. The chosen orientation is read from param, as the page's own
+        /// stays portrait when its width and height are swapped. Returns zero margins on failure.
         /// </summary>
         private static Thickness ComputeMargin(ImageToPDFParameter param, PdfPage page)
         {
             Thickness margin = new Thickness(0, 0, 0, 0);
             try
             {
-                double widthCm = page.Orientation == PageOrientation.Portrait ? XUnit.FromPoint(PageSizeConverter.ToSize(param.PageSize).Width).Millimeter : XUnit.FromPoint(PageSizeConverter.ToSize(param.PageSize).Height).Millimeter;
-                double heightCm = page.Orientation == PageOrientation.Portrait ? XUnit.FromPoint(PageSizeConverter.ToSize(param.PageSize).Height).Millimeter : XUnit.FromPoint(PageSizeConverter.ToSize(param.PageSize).Width).Millimeter;
+                double widthCm = param.PageOrientation == PageOrientation.Portrait ? XUnit.FromPoint(PageSizeConverter.ToSize(param.PageSize).Width).Millimeter : XUnit.FromPoint(PageSizeConverter.ToSize(param.PageSize).Height).Millimeter;
+                double heightCm = param.PageOrientation == PageOrientation.Portrait ? XUnit.FromPoint(PageSizeConverter.ToSize(param.PageSize).Height).Millimeter : XUnit.FromPoint(PageSizeConverter.ToSize(param.PageSize).Width).Millimeter;
 
                 margin = GetMarginForResolution(param.Margin, widthCm, heightCm, page.Width, page.Height);
             }

@@ -85,16 +85,25 @@ namespace ImageToPDFLib
             var workFilename = Path.Combine(workPath, Path.GetFileNameWithoutExtension(Path.GetRandomFileName()) + Path.GetExtension(e.FullPath));
 
             // The creator may still hold the file, so the move is tried 11 times, 500 ms apart,
-            // about 5 s in all; the last failure is thrown.
-            RetryUtility.RetryAction(() =>
+            // about 5 s in all; after the last failure the file is left where it was dropped and
+            // the watching goes on.
+            try
             {
-                Console.WriteLine(".");
-                File.Move(e.FullPath, workFilename);
-            }, 10, 500);
+                RetryUtility.RetryAction(() =>
+                {
+                    Console.WriteLine(".");
+                    File.Move(e.FullPath, workFilename);
+                }, 10, 500);
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine("File " + e.FullPath + " could not be moved: " + ex.Message);
+                return;
+            }
 
-            // The PDF is named after the current ticks, so two events in the same tick would get
-            // the same name.
-            string targetFilename = Path.Combine(destPath, DateTime.Now.Ticks + ".pdf");
+            // The PDF is named after the current ticks and the work file's random name, so events
+            // in the same tick get names of their own.
+            string targetFilename = Path.Combine(destPath, DateTime.Now.Ticks + "_" + Path.GetFileNameWithoutExtension(workFilename) + ".pdf");
             var images = new SafeObservable<ImageToPDFLib.Model.ImageModel>();
 
             if (File.Exists(workFilename))

@@ -54,8 +54,9 @@ namespace ImageToPDFLib.Misc
         /// <param name="createBookmarks">adds a bookmark to the first page of each merged PDF</param>
         public static void MergePDFs(List<MergingSource> sources, string destFilename, bool addNumbering, Font numberingFont, byte jpgQuality, bool createBookmarks)
         {
-            string temporaryJpegFilename = string.Empty;
-            Image localImage = null;
+            // Every re-encoded JPEG and its temporary file are kept until the document is saved.
+            List<string> temporaryJpegFilenames = new List<string>();
+            List<Image> localImages = new List<Image>();
 
             // Create a new PDF document
             PdfDocument outputDocument = new PdfDocument();
@@ -96,10 +97,12 @@ namespace ImageToPDFLib.Misc
                         // saved again through the JPEG encoder at the chosen quality, whatever
                         // pixel format the source had.
                         var imgCopyBmp = new Bitmap(img.Width, img.Height, PixelFormat.Format24bppRgb);
-                        temporaryJpegFilename = Path.GetTempFileName();
+                        string temporaryJpegFilename = Path.GetTempFileName();
+                        temporaryJpegFilenames.Add(temporaryJpegFilename);
                         Graphics gBmpOutJpg = System.Drawing.Graphics.FromImage(imgCopyBmp);
                         gBmpOutJpg.DrawImage(img, new Rectangle(0, 0, img.Width, img.Height));
                         gBmpOutJpg.Dispose();
+                        img.Dispose();
                         // Quality is passed as a long because the GDI+ quality parameter expects
                         // that type; the byte value keeps it within 0 to 255.
                         var encoderParam = new EncoderParameter(Encoder.Quality, (long)jpgQuality);
@@ -110,7 +113,7 @@ namespace ImageToPDFLib.Misc
                         imgCopyBmp.Dispose();
                         // The re-encoded file is loaded back so the PDF embeds the image at the
                         // chosen quality instead of the original bytes.
-                        localImage = Image.FromFile(temporaryJpegFilename);
+                        localImages.Add(Image.FromFile(temporaryJpegFilename));
                         var image = XImage.FromFile(temporaryJpegFilename);
                         // The image is fitted to the page by comparing aspect ratios. For example,
                         // on a 595 x 842 point page (ratio 0.707), a 4000 x 3000 pixel image
@@ -203,25 +206,29 @@ namespace ImageToPDFLib.Misc
 
             try
             {
-                // Saving happens before the temporary JPEG is released, because the image data is
-                // read from that file while the document is written.
+                // Saving happens before the temporary JPEGs are released, because the image data is
+                // read from those files while the document is written.
                 outputDocument.Save(destFilename);
-
-                if (localImage != null)
-                {
-                    localImage.Dispose();
-                }
-
-                // The temporary name is empty when no JPEG was processed, so nothing is deleted in
-                // that case.
-                if (!string.IsNullOrEmpty(temporaryJpegFilename) && File.Exists(temporaryJpegFilename))
-                {
-                    File.Delete(temporaryJpegFilename);
-                }
             }
             catch (IOException ex)
             {
                 ShowMessage(ex.Message);
+            }
+            finally
+            {
+                foreach (Image localImage in localImages)
+                {
+                    localImage.Dispose();
+                }
+
+                // The list is empty when no JPEG was processed, so nothing is deleted in that case.
+                foreach (string temporaryJpegFilename in temporaryJpegFilenames)
+                {
+                    if (File.Exists(temporaryJpegFilename))
+                    {
+                        File.Delete(temporaryJpegFilename);
+                    }
+                }
             }
         }
 

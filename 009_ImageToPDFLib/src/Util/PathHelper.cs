@@ -6,18 +6,17 @@ namespace ImageToPDFLib.Util
     public class PathHelper
     {
         /// <summary>
-        /// The extension argument is not used; the name always ends in ".hex".
+        /// The extension argument is not used; the name always ends in ".hex". The names are
+        /// random, and no file is created under them.
         /// </summary>
         public static string GetTempFileImageFileName(string extension)
         {
-            // Path.GetTempFileName creates an empty file in the system temp folder on every call,
-            // and that file is left behind.
-            return Path.Combine(Path.GetTempPath(), "Image" + Path.GetFileNameWithoutExtension(Path.GetTempFileName()) + ".hex");
+            return Path.Combine(Path.GetTempPath(), "Image" + Path.GetFileNameWithoutExtension(Path.GetRandomFileName()) + ".hex");
         }
 
         public static string GetTempFileNameWithExtension(string extension)
         {
-            return Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(Path.GetTempFileName()) + extension);
+            return Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(Path.GetRandomFileName()) + extension);
         }
 
         #region Temp Path Methods

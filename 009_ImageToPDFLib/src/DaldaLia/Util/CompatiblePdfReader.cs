@@ -84,13 +84,26 @@ namespace DaldaLia.Util
 
                 importedPage = writer.GetImportedPage(reader, pageIndex);
                 pageRotation = reader.GetPageRotation(pageIndex);
-                if (pageRotation == 90 || pageRotation == 270)
+                if (pageRotation == 90)
                 {
-                    // For 90 or 270 degrees the page is drawn through a quarter-turn matrix and
+                    // For 90 degrees the page is drawn through a clockwise quarter-turn matrix and
                     // shifted up by the rotated height, which keeps it inside the page.
                     ctb.AddTemplate(importedPage, 0, -1f,
                                   1f, 0, 0, reader.GetPageSizeWithRotation(pageIndex).Height);
 
+                }
+                else if (pageRotation == 270)
+                {
+                    // For 270 degrees the quarter turn goes the other way, shifted right by the
+                    // rotated width.
+                    ctb.AddTemplate(importedPage, 0, 1f,
+                                  -1f, 0, reader.GetPageSizeWithRotation(pageIndex).Width, 0);
+                }
+                else if (pageRotation == 180)
+                {
+                    // For 180 degrees the page is turned over and shifted by its width and height.
+                    ctb.AddTemplate(importedPage, -1f, 0, 0, -1f,
+                                  reader.GetPageSizeWithRotation(pageIndex).Width, reader.GetPageSizeWithRotation(pageIndex).Height);
                 }
                 else
                 {
