@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Net;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using Xunit;
@@ -87,6 +88,30 @@ namespace Enterprise.Tests
             string missing = new Uri(Path.Combine(folder, "missing.html")).AbsoluteUri;
             view.Navigate(missing);
             Expect("Navigating " + missing, "Error -1100 " + missing);
+
+            // An address without a scheme is reported and loaded with "http://" added.
+            view.Navigate("127.0.0.1:1/missing");
+            Expect("Navigating http://127.0.0.1:1/missing", "Error -1004 http://127.0.0.1:1/missing");
+        }
+
+        [Fact]
+        public void ASecondControlLeavesTheFirstRunningAndDisposingEndsItsEngine()
+        {
+            string first = Page("first.html", "one"), second = Page("second.html", "two");
+            view.Navigate(first);
+            Expect("Navigating " + first, "Navigated " + first);
+            view.Navigate(second);
+            Expect("Navigating " + second, "Navigated " + second, "CanGoBack True");
+            using (new WebViewControl())
+            {
+                Assert.Equal(second, view.Url.AbsoluteUri);
+                Assert.True(view.GoBack());
+                Expect("Navigated " + first, "CanGoBack False", "CanGoForward True");
+            }
+
+            Thread engine = (Thread)typeof(WebViewControl).GetField("webkitThread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view);
+            view.Dispose();
+            Assert.True(engine.Join(2000), "the engine's thread still runs");
         }
 
         [Fact]

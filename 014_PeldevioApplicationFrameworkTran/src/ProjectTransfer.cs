@@ -602,7 +602,7 @@ namespace Peldevio.ApplicationFramework.Transfer
             if (communicationTask != null)
                 AbortCommunicationTask(communicationTask);
 
-            Status = TextsIde.AbortingOnUserRequest;
+            Status = reason;
         }
 
         protected virtual void Close()
@@ -1736,9 +1736,9 @@ namespace Peldevio.ApplicationFramework.Transfer
                 indexOfRemoveItem = -1;
                 for (int i = 0; i < removeList.Count; i++)
                 {
-                    // Substring match: the first send entry that contains the kept path is
-                    // removed, and only one per kept file. "a.txt" also matches "...\data.txt".
-                    if (removeList[i].Contains(file))
+                    // The kept names are relative to the output folder, so each send entry is
+                    // compared by its own relative name; only one entry per kept file is removed.
+                    if (Path.Combine(GetRelativeFolderPathToPCFile(removeList[i]), Path.GetFileName(removeList[i])) == file)
                     {
                         indexOfRemoveItem = i;
                         break;
@@ -2213,7 +2213,13 @@ namespace Peldevio.ApplicationFramework.Transfer
                                 // m_WaitFinished fires.
                                 timer.Change(1000, 1000);
                             }
-                            catch (Exception)  { }
+                            catch (Exception)
+                            {
+                                // A wait time that is not a number waits no time, so the queue
+                                // goes on.
+                                if (m_WaitFinished != null)
+                                    m_WaitFinished(this, EventArgs.Empty);
+                            }
                             break;
                         }
                     case TransferCommandTypeEnum.CustomProgram:
@@ -2240,17 +2246,17 @@ namespace Peldevio.ApplicationFramework.Transfer
 
             if (e.State == CommunicationTaskState.Success)
             {
-                // Commands only chain during pre or post processing. An Abort result starts
-                // nothing further here.
+                // Commands only chain during pre or post processing.
                 if (m_TransferMode == TransferMode.PreTransferProcessing)
                     RunNextPreTransferCommand();
                 else if (m_TransferMode == TransferMode.PostTransferProcessing)
                     RunNextPostTransferCommand();
             }
-            else if (e.State == CommunicationTaskState.Failed)
+            else if (e.State == CommunicationTaskState.Failed || e.State == CommunicationTaskState.Abort)
             {
                 Status = TextsIde.TransferFailed;
-                // A failed custom program ends the command queue and starts the project.
+                // A failed or aborted custom program ends the command queue and starts the
+                // project, which finishes the transfer.
                 SendStartProject();
             }
         }

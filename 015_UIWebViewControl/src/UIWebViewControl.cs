@@ -67,7 +67,7 @@ namespace UIWebViewControl
         private string pathToResources = null;
         private bool canGoBack = false;
         private bool canGoForward = false;
-        private static bool initializedWebkit;
+        private bool initializedWebkit;
         private bool disposed;
         private object syncObject = new object();
 
@@ -105,8 +105,8 @@ namespace UIWebViewControl
         /// </summary>
         public void InitializeHTML5Renderer()
         {
-            // The flag is static, so once any instance has started WebKit, later calls on every
-            // instance return here without starting a thread.
+            // Once this instance has started WebKit, later calls return here without starting a
+            // second thread.
             if (initializedWebkit == true) { return; }
 
             url = String.Empty;
@@ -160,8 +160,8 @@ namespace UIWebViewControl
             {
              
             }
-            // Resets the static flag shared by all instances, so constructing another control
-            // marks WebKit as not started even if one is running.
+            // Each control keeps its own flag, so constructing another control leaves a running
+            // one as it is.
             initializedWebkit = false;          
         }
 
@@ -215,10 +215,15 @@ namespace UIWebViewControl
                 if (initializedWebkit)
                 {
                     // Reads the view from the caller's thread although the view is created and
-                    // driven on the WebKit thread.
-                    string urlstring = ((IWebMutableURLRequest)webkitView.mainFrame().dataSource().request()).url();
-                    // Leaves url null when the request string is not an absolute URI.
-                    Uri.TryCreate(urlstring, UriKind.Absolute, out url);
+                    // driven on the WebKit thread. Before the first load there is no data source,
+                    // and url stays null.
+                    IWebDataSource dataSource = webkitView.mainFrame().dataSource();
+                    if (dataSource != null)
+                    {
+                        string urlstring = ((IWebMutableURLRequest)dataSource.request()).url();
+                        // Leaves url null when the request string is not an absolute URI.
+                        Uri.TryCreate(urlstring, UriKind.Absolute, out url);
+                    }
                 }
                 return url;
             }
@@ -283,10 +288,10 @@ namespace UIWebViewControl
         {
             if (this.Navigating != null)
             {
-                // Throws UriFormatException for a relative address such as "google.com", even
-                // though Load would add a scheme; this only happens when a Navigating handler is
-                // attached.
-                WebBrowserNavigatingEventArgs navEvent = new WebBrowserNavigatingEventArgs(new Uri(url, UriKind.Absolute), String.Empty);
+                // An address without a scheme, such as "google.com", is reported as Load will load
+                // it, with "http://" added.
+                string navigatingUrl = Uri.IsWellFormedUriString(url, UriKind.Absolute) ? url : "http://" + url;
+                WebBrowserNavigatingEventArgs navEvent = new WebBrowserNavigatingEventArgs(new Uri(navigatingUrl, UriKind.Absolute), String.Empty);
                 this.Navigating(this, navEvent);
                 if (navEvent.Cancel == true)
                 {

@@ -80,6 +80,9 @@ namespace Peldevio.ApplicationFramework.Transfer.Wizards
                 var terminalAppearanceInfo = obj as TerminalAppearanceInfo;
                 if (terminalAppearanceInfo != null)
                 {
+                    // A Foreground that was never set is equal only to another unset one.
+                    if (terminalAppearanceInfo.Foreground == null || Foreground == null)
+                        return terminalAppearanceInfo.Foreground == Foreground;
                     return ((SolidColorBrush)terminalAppearanceInfo.Foreground).Color == ((SolidColorBrush)Foreground).Color;
                 }
             }

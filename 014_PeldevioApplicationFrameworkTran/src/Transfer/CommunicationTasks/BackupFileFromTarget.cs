@@ -42,14 +42,15 @@ namespace Peldevio.ApplicationFramework.Transfer.Transfer.CommunicationTasks
         }
 
         /// <summary>
-        /// A response with no error text is ignored; only an error ends the task.
+        /// A response with no error text is ignored; only an error ends the task. A reply that
+        /// comes after the timeout has ended the task is ignored too.
         /// </summary>
         protected override void HandleResponse(System.Xml.XmlDocument xmlDocument, CommandParser commandParser)
         {
             if (!String.IsNullOrEmpty(commandParser.Error))
             {
-                StopTimeOutTimer();
-                RaiseCommunicationTaskFinnished(this, CommunicationTaskState.Failed, commandParser.Error);
+                if (StopTimeOutTimer())
+                    RaiseCommunicationTaskFinnished(this, CommunicationTaskState.Failed, commandParser.Error);
             }
         }
 
@@ -57,8 +58,8 @@ namespace Peldevio.ApplicationFramework.Transfer.Transfer.CommunicationTasks
         {
             if (!String.IsNullOrEmpty(commandParser.Error))
             {
-                StopTimeOutTimer();
-                RaiseCommunicationTaskFinnished(this, CommunicationTaskState.Failed, commandParser.Error);
+                if (StopTimeOutTimer())
+                    RaiseCommunicationTaskFinnished(this, CommunicationTaskState.Failed, commandParser.Error);
             }
         }
 
@@ -67,9 +68,8 @@ namespace Peldevio.ApplicationFramework.Transfer.Transfer.CommunicationTasks
         {
             // Other transfer objects are ignored; only a memory-stream file completes the task.
             var transferMemoryStreamFile = transferObject as ITransferMemoryStreamFile;
-            if (transferMemoryStreamFile != null)
+            if (transferMemoryStreamFile != null && StopTimeOutTimer())
             {
-                StopTimeOutTimer();
                 // The whole message args become the result, not only the file stream.
                 Result = e;
                 RaiseCommunicationTaskFinnished(this);

@@ -160,23 +160,29 @@ namespace Peldevio.ApplicationFramework.Transfer.Transfer.CommunicationTasks
 
             if (m_TimeoutTimer == null)
             {
-                // Period Infinite makes the timer fire once after the given milliseconds.
-                m_TimeoutTimer = new Timer(OnTimeOut, null, milliseconds,
+                // Period Infinite makes the timer fire once after the given milliseconds. OnTimeOut
+                // runs only when the timeout stops the timer before a reply does.
+                m_TimeoutTimer = new Timer(state => { if (StopTimeOutTimer()) OnTimeOut(state); }, null, milliseconds,
                            Timeout.Infinite);
             }
         }
 
-        protected void StopTimeOutTimer()
+        /// <summary>
+        /// Returns true when this call stopped a pending timeout. The timer is taken in one step,
+        /// so a reply and the timeout on different threads cannot both stop it.
+        /// </summary>
+        protected bool StopTimeOutTimer()
         {
-            if (m_TimeoutTimer == null)
+            Timer timeoutTimer = Interlocked.Exchange(ref m_TimeoutTimer, null);
+            if (timeoutTimer == null)
             {
-                return;
+                return false;
             }
 
             // The timer is disarmed before disposal, so no further callback is scheduled.
-            m_TimeoutTimer.Change(Timeout.Infinite, Timeout.Infinite);
-            m_TimeoutTimer.Dispose();
-            m_TimeoutTimer = null;
+            timeoutTimer.Change(Timeout.Infinite, Timeout.Infinite);
+            timeoutTimer.Dispose();
+            return true;
         }
 
         /// <summary>

@@ -54,8 +54,8 @@ namespace Peldevio.ApplicationFramework.Transfer.Transfer.CommunicationTasks
         /// </summary>
         protected override void Start()
         {
-            // A second Start while started does nothing; failure to connect resets the flag so
-            // Start can be called again.
+            // A second Start while started does nothing; a Connect that throws unhooks the events,
+            // resets the flag so Start can be called again, and ends the task as failed.
             if (m_IsStarted)
             {
                 return;
@@ -73,9 +73,13 @@ namespace Peldevio.ApplicationFramework.Transfer.Transfer.CommunicationTasks
                 Thread.Sleep(1000);
                 TransferClientService.Connect();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 m_IsStarted = false;
+                UnhookEvents();
+                Status = TextsIde.StatusError;
+                TcpTransferState = TcpTransferState.NotConnected;
+                RaiseCommunicationTaskFinnished(this, CommunicationTaskState.Failed, ex.Message);
             }
         }
 
@@ -162,13 +166,20 @@ namespace Peldevio.ApplicationFramework.Transfer.Transfer.CommunicationTasks
             }
 
             // Each error with retries left uses one retry and reconnects after one second instead
-            // of failing.
+            // of failing; a reconnect that throws fails with its own error.
             if (Retries > 0)
             {
                 Retries -= 1;
                 Thread.Sleep(1000);
-                TransferClientService.Connect();
-                return;
+                try
+                {
+                    TransferClientService.Connect();
+                    return;
+                }
+                catch (Exception ex)
+                {
+                    e = new ErrorEventArgs(ex);
+                }
             }
 
             Status = TextsIde.StatusError;

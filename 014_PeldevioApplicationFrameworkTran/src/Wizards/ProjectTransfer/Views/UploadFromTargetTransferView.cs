@@ -132,6 +132,7 @@ namespace Peldevio.ApplicationFramework.Transfer.Wizards.ProjectTransfer.Views
         private string RenameCompressedFileAccordingToContainedProject(string filePath)
         {
             var zipFileFactory = new PeldevioZipFileFactory();
+            string newFilePath;
             using (var zipFile = zipFileFactory.GetZipFile(filePath))
             {
                 var brandService = ServiceContainer.GetService<IBrandServiceIde>();
@@ -145,19 +146,20 @@ namespace Peldevio.ApplicationFramework.Transfer.Wizards.ProjectTransfer.Views
                     return filePath;
                 }
 
-                var newFilePath = Path.ChangeExtension(Path.Combine(Path.GetDirectoryName(filePath), Path.GetFileName(containedProjectFile)), Path.GetExtension(filePath));
-                // File.Move throws when the target already exists, so a file left over from an
-                // earlier upload is removed first.
-                if (File.Exists(newFilePath))
-                {
-                    File.Delete(newFilePath);
-                }
-                
-                // The move runs while the archive is still open through the using block.
-                File.Move(filePath, newFilePath);
-
-                return newFilePath;
+                newFilePath = Path.ChangeExtension(Path.Combine(Path.GetDirectoryName(filePath), Path.GetFileName(containedProjectFile)), Path.GetExtension(filePath));
             }
+
+            // File.Move throws when the target already exists, so a file left over from an
+            // earlier upload is removed first.
+            if (File.Exists(newFilePath))
+            {
+                File.Delete(newFilePath);
+            }
+
+            // The move runs once the archive is closed, so the file is no longer held.
+            File.Move(filePath, newFilePath);
+
+            return newFilePath;
         }
 
         protected override void UpdateButtonEnabledStateOverride()
@@ -217,8 +219,9 @@ namespace Peldevio.ApplicationFramework.Transfer.Wizards.ProjectTransfer.Views
                         m_ProjectTransferWindow.Close();
                     }));
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    m_ProjectTransferWindow.ShowErrorMessage(ex.Message, TextsIde.TransferFailed);
                     m_ProjectTransferWindow.OperationOutCome = false;
                     return;
                 }

@@ -123,8 +123,9 @@ namespace Peldevio.ApplicationFramework.Transfer.Wizards.ProjectTransfer.Views
 			// file.
 			using (FileStream fileStream = File.Open(outputPath, FileMode.Create))
 			{
+				// The buffer can be longer than the content, so only Length bytes are written.
 				byte[] uploadedServerFileBytes = transferMemoryStreamFile.FileInMemory.GetBuffer();
-				fileStream.Write(uploadedServerFileBytes, 0, uploadedServerFileBytes.Length);
+				fileStream.Write(uploadedServerFileBytes, 0, (int)transferMemoryStreamFile.FileInMemory.Length);
 			}
 		}
 
