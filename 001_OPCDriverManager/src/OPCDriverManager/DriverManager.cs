@@ -122,20 +122,17 @@ namespace OPCDriverManager
         /// </summary>
         public DriverInfo[] GetDrivers()
         {
-            DriverInfo[] tmp = m_DriverList;
             // A non-null cache is returned as is, so later changes to ShowOnlyBeppDrivers or
             // AppFlags do not rebuild it.
-            if (tmp != null)
-                return tmp;
+            if (m_DriverList != null)
+                return m_DriverList;
 
-            m_DriverList = null;
-            DriverInfo[] driverList = FillDriverInfoList();
             // An empty array from the fill is cached too, because only null triggers a rebuild.
-            m_DriverList = driverList;
+            m_DriverList = FillDriverInfoList();
 
             // Callers get the cached array itself, so edits to its elements show up in later
             // calls.
-            return driverList;
+            return m_DriverList;
         }
 
         public bool ShowOnlyBeppDrivers

@@ -46,15 +46,12 @@ namespace OPCDriverManager
         /// </summary>
         public ServerInfo[] GetServers()
         {
-            ServerInfo[] tmp = m_ServerList;
-            if (tmp != null)
-                return tmp;
+            if (m_ServerList != null)
+                return m_ServerList;
 
-            m_ServerList = null;
-            ServerInfo[] serverList = FillServerInfoList();
-            m_ServerList = serverList;
+            m_ServerList = FillServerInfoList();
 
-            return serverList;
+            return m_ServerList;
         }
     }
 }

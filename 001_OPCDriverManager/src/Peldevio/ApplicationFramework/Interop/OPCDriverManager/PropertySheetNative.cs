@@ -11,7 +11,7 @@ namespace OPCDriverManager
     }
 
     /// <summary>The COM library calls of the module.</summary>
-    internal static class Module1
+    internal static class NativeMethods
     {
         [DllImport("ole32.dll")]
         internal static extern int CoInitialize(int reserved);

@@ -72,15 +72,15 @@ namespace Peldevio.ApplicationFramework.Interop.OPCDriverManager
         {
             // COM must be initialized on this thread before the driver interface pointer is taken
             // and used.
-            Module1.CoInitialize(0);
+            NativeMethods.CoInitialize(0);
 
             // Takes an IUnknown reference for the native call; m_Driver must be a non-null
             // COM-visible object.
             IntPtr driverIntPtr = Marshal.GetIUnknownForObject(m_Driver);
-            IUnknown* driverUntPtr = (IUnknown*)driverIntPtr.ToPointer();
+            IUnknown* driverPtr = (IUnknown*)driverIntPtr.ToPointer();
 
             // The dialog is modal, so this call blocks until the property sheet closes.
-            ShowModalInternal(driverUntPtr);
+            ShowModalInternal(driverPtr);
             // Gives back the reference that GetIUnknownForObject added.
             Marshal.Release(driverIntPtr);
 
@@ -91,7 +91,7 @@ namespace Peldevio.ApplicationFramework.Interop.OPCDriverManager
 
             // Paired with the CoInitialize above; an exception in between skips both releases and
             // this call.
-            Module1.CoUninitialize();
+            NativeMethods.CoUninitialize();
         }
 
         /// <summary>
