@@ -181,16 +181,16 @@ namespace CaldaZa
         public RallavexFormattedText FormattedText { get { return (RallavexFormattedText)GetValue(FormattedTextProperty); } set { SetValue(FormattedTextProperty, value); } }
         private static void OnFormattedTextPropertyChanged(DependencyObject source, DependencyPropertyChangedEventArgs e)
         {
-            FormattedTextBox formattedText = source as FormattedTextBox;
-            if (formattedText != null)
+            FormattedTextBox formattedTextBox = source as FormattedTextBox;
+            if (formattedTextBox != null)
             {
                 RallavexFormattedText oldFormat = (RallavexFormattedText)e.OldValue;
                 RallavexFormattedText newFormat = (RallavexFormattedText)e.NewValue;
                 if (oldFormat != null)
-                    oldFormat.PropertyChanged -= formattedText.FormattedText_PropertyChanged;
+                    oldFormat.PropertyChanged -= formattedTextBox.FormattedText_PropertyChanged;
                 if (newFormat != null)
-                    newFormat.PropertyChanged += formattedText.FormattedText_PropertyChanged;
-                formattedText.UpdateFromFormattedText(newFormat);
+                    newFormat.PropertyChanged += formattedTextBox.FormattedText_PropertyChanged;
+                formattedTextBox.UpdateFromFormattedText(newFormat);
             }
         }
 
@@ -218,20 +218,20 @@ namespace CaldaZa
                        
                         FontFamily convertedFont = new FontFamily("Arial");
                         string pdfFont = "Helvetica";
-                        if (newFormat.FontFamily.ToString().Equals("Arial") ||
-                            newFormat.FontFamily.ToString().Equals("Helvetica"))
+                        if (newFormat.FontFamily.Equals("Arial") ||
+                            newFormat.FontFamily.Equals("Helvetica"))
                         {
                             convertedFont = new FontFamily("Arial");
 
                         }
-                        else if (newFormat.FontFamily.ToString().Equals("Courier New") ||
-                            newFormat.FontFamily.ToString().Equals("Courier"))
+                        else if (newFormat.FontFamily.Equals("Courier New") ||
+                            newFormat.FontFamily.Equals("Courier"))
                         {
                             convertedFont = new FontFamily("Courier New");
                             pdfFont = "Courier";
                         }
-                        else if (newFormat.FontFamily.ToString().Equals("Times New Roman") ||
-                            newFormat.FontFamily.ToString().Equals("Times"))
+                        else if (newFormat.FontFamily.Equals("Times New Roman") ||
+                            newFormat.FontFamily.Equals("Times"))
                         {
                             convertedFont = new FontFamily("Times New Roman");
                             pdfFont = "Times";
@@ -267,21 +267,21 @@ namespace CaldaZa
         /// </summary>
         private static void OnContextMenuPropertyChanged(DependencyObject source, DependencyPropertyChangedEventArgs e)
         {
-            FormattedTextBox formattedText = source as FormattedTextBox;
-            if (formattedText != null)
+            FormattedTextBox formattedTextBox = source as FormattedTextBox;
+            if (formattedTextBox != null)
             {
                 ContextMenu menu = (ContextMenu)e.NewValue;
-                formattedText.textBox1.ContextMenu = menu;
+                formattedTextBox.textBox1.ContextMenu = menu;
             }
         }
 
         public bool AcceptsReturn { get { return (bool)GetValue(AcceptsReturnProperty); } set { SetValue(AcceptsReturnProperty, value); } }
         private static void OnAcceptsReturnPropertyChanged(DependencyObject source, DependencyPropertyChangedEventArgs e)
         {
-            FormattedTextBox formattedText = source as FormattedTextBox;
-            if (formattedText != null)
+            FormattedTextBox formattedTextBox = source as FormattedTextBox;
+            if (formattedTextBox != null)
             {
-                formattedText.textBox1.AcceptsReturn = (bool)e.NewValue;
+                formattedTextBox.textBox1.AcceptsReturn = (bool)e.NewValue;
             }
         }
 
@@ -292,10 +292,10 @@ namespace CaldaZa
         /// </summary>
         private static void OnPDF14FontsPropertyChanged(DependencyObject source, DependencyPropertyChangedEventArgs e)
         {
-            FormattedTextBox formattedText = source as FormattedTextBox;
-            if (formattedText != null)
+            FormattedTextBox formattedTextBox = source as FormattedTextBox;
+            if (formattedTextBox != null)
             {
-                formattedText._cmbFontFamilies.ItemsSource = (bool)e.NewValue ? FontUtils.PDF14Families
+                formattedTextBox._cmbFontFamilies.ItemsSource = (bool)e.NewValue ? FontUtils.PDF14Families
                     : FontUtils.Families.OrderBy(fontFamily => fontFamily.Source);
             }
         }
@@ -307,17 +307,13 @@ namespace CaldaZa
         {
             get
             {
-                double[] fontSizes = new double[] { 8, 9, 10, 11, 12, 14, 18, 24, 30, 36, 48, 60, 72, 96 };
-
-                return fontSizes;
+                return new double[] { 8, 9, 10, 11, 12, 14, 18, 24, 30, 36, 48, 60, 72, 96 };
             }
         }
 
         private void FontFamily_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            var addedItems = e.AddedItems;
-
-            ProcessFontFamilySelectionChanged(addedItems);
+            ProcessFontFamilySelectionChanged(e.AddedItems);
         }
 
         /// <summary>

@@ -91,12 +91,9 @@ namespace Util
             get
             {
                 List<FontFamily> list = new List<FontFamily>();
-                FontFamily fontHelvetica = new FontFamily("Helvetica");
-                list.Add(fontHelvetica);
-                FontFamily fontCourier = new FontFamily("Courier");
-                list.Add(fontCourier);
-                FontFamily fontTimesRoman = new FontFamily("Times");
-                list.Add(fontTimesRoman);
+                list.Add(new FontFamily("Helvetica"));
+                list.Add(new FontFamily("Courier"));
+                list.Add(new FontFamily("Times"));
                 return list;
             }
         }
