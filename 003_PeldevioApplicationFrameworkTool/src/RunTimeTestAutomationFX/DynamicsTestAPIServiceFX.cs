@@ -104,8 +104,7 @@ namespace Peldevio.ApplicationFramework.Tools.RunTimeTestAutomationFX
         {
             // Objects are addressed by a dotted path under "Globals", e.g. screen "Main" and
             // object "Button1" give "Globals.Main.Button1".
-            var obj = GlobalsFX.GetObject("Globals." + screenName + "." + objectName, null) as ControlCFAdapter;
-            return obj;
+            return GlobalsFX.GetObject("Globals." + screenName + "." + objectName, null) as ControlCFAdapter;
         }
 
         /// <summary>
@@ -115,8 +114,7 @@ namespace Peldevio.ApplicationFramework.Tools.RunTimeTestAutomationFX
         /// <param name="objectName">Name of an object</param>
         private static ColorControlCFAdapter GetObjectAsColorControlCFAdapter(string screenName, string objectName)
         {
-            var obj = GlobalsFX.GetObject("Globals." + screenName + "." + objectName, null) as ColorControlCFAdapter;
-            return obj;
+            return GlobalsFX.GetObject("Globals." + screenName + "." + objectName, null) as ColorControlCFAdapter;
         }
 
 

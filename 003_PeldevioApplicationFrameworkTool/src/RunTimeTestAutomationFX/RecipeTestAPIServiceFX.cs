@@ -27,10 +27,9 @@ namespace Peldevio.ApplicationFramework.Tools.RunTimeTestAutomationFX
             {
                 foreach (var item in recipe.RecipeItems)
                 {
-                    var recipeItem = (RecipeItem)item;
                     // Each value is sent as its string form, so callers compare text, not the
                     // original typed value.
-                    values.Add(((Recipe.RecipeItem)recipeItem).Value.ToString());
+                    values.Add(((RecipeItem)item).Value.ToString());
                 }
             }
             return values.ToArray();

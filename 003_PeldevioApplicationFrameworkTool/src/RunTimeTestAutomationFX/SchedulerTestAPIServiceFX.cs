@@ -20,8 +20,7 @@ namespace Peldevio.ApplicationFramework.Tools.RunTimeTestAutomationFX
         /// <param name="dataTagName">Name of the data item</param>
         protected virtual int GetDataValue(string controllerName, string dataTagName)
         {
-            var value = GetDataItemValue(controllerName, dataTagName);
-            return value;
+            return GetDataItemValue(controllerName, dataTagName);
         }
 
         /// <summary>
@@ -126,10 +125,9 @@ namespace Peldevio.ApplicationFramework.Tools.RunTimeTestAutomationFX
                 var dataItem = obj as DataItem;
                 try
                 {
-                    var varVal = dataItem.Value;
                     // An unboxing cast: it succeeds only when the stored value is an int; a
                     // missing item, a non-DataItem or another numeric type throws.
-                    value = (int)varVal;
+                    value = (int)dataItem.Value;
 
                 }
                 catch (Exception)

@@ -43,9 +43,7 @@ namespace Peldevio.ApplicationFramework.Tools.RunTimeTestAutomationFX
         {
             // Returns an empty string when no SecurityManager is registered under "Security", so a
             // missing manager and no user cannot be told apart by the result.
-            SecurityManager secManager;
-            var obj = GlobalsFX.GetObject("Security", null);
-            secManager = obj as SecurityManager;
+            var secManager = GlobalsFX.GetObject("Security", null) as SecurityManager;
 
             return secManager == null ? "" : secManager.CurrentUser;
         }
@@ -57,8 +55,7 @@ namespace Peldevio.ApplicationFramework.Tools.RunTimeTestAutomationFX
         /// <param name="objectName">Name of an object</param>
         private static ControlCFAdapter GetObjectAsControlCFAdapter(string screenName, string objectName)
         {
-            var obj = GlobalsFX.GetObject("Globals." + screenName + "." + objectName, null) as ControlCFAdapter;
-            return obj;
+            return GlobalsFX.GetObject("Globals." + screenName + "." + objectName, null) as ControlCFAdapter;
         }
 
         #region Explicit Interface Definitions

@@ -29,18 +29,15 @@ namespace Peldevio.ApplicationFramework.Tools.RunTimeTestAutomationFX
                 var oSymbolCF = obj.AdaptedObject as SymbolCF;
                 if (oSymbolCF != null)
                 {
-                    Type t = typeof(SymbolCF);
                     // Reads the private field m_CurrentSymbolItem by reflection; if that field is
                     // renamed or removed, GetField returns null and the next line throws.
-                    var fieldInfo = t.GetField("m_CurrentSymbolItem", BindingFlags.NonPublic | BindingFlags.Instance);
+                    var fieldInfo = typeof(SymbolCF).GetField("m_CurrentSymbolItem", BindingFlags.NonPublic | BindingFlags.Instance);
                     // The field is used only when it holds an IMultiSymbolItem; otherwise the
                     // method falls through to the empty string.
                     var oSymbolItem = fieldInfo.GetValue(oSymbolCF) as IMultiSymbolItem;
                     if (oSymbolItem != null)
                     {
-                        {
-                            return oSymbolItem.SymbolName;
-                        }
+                        return oSymbolItem.SymbolName;
                     }
                 }
             }
@@ -200,8 +197,7 @@ namespace Peldevio.ApplicationFramework.Tools.RunTimeTestAutomationFX
         /// <param name="objectName">Name of an object</param>
         private static ControlCFAdapter GetObjectAsControlCFAdapter(string screenName, string objectName)
         {
-            var obj = GlobalsFX.GetObject("Globals." + screenName + "." + objectName, null) as ControlCFAdapter;
-            return obj;
+            return GlobalsFX.GetObject("Globals." + screenName + "." + objectName, null) as ControlCFAdapter;
         }
 
         #region Explicit Interface Definitions
