@@ -17,7 +17,7 @@ namespace RennoVo.BL
 
         public PdfNumbering(RallavexFormattedText pFormattedText, 
                             HorizontalAlignment pHorizontalAlignment,
-                            VerticalAlignment pVerticalAligment,
+                            VerticalAlignment pVerticalAlignment,
                             float pMarginX,
                             float pMarginY,
                             int pStartPage,
@@ -25,12 +25,12 @@ namespace RennoVo.BL
                             int pNumberingOffset,
                             int pNumberingInterval,                            
                             bool pRomanNumbers,
-                            bool pRomandNumbersSmallSize
+                            bool pRomanNumbersSmallSize
                            )
         {
             this.FormattedText = pFormattedText;
             this.HorizontalAlignment = pHorizontalAlignment;
-            this.VerticalAlignment = pVerticalAligment;
+            this.VerticalAlignment = pVerticalAlignment;
             this.MarginX = pMarginX;
             this.MarginY = pMarginY;
             this.StartPage = pStartPage;
@@ -38,7 +38,7 @@ namespace RennoVo.BL
             this.NumberingOffset = pNumberingOffset;
             this.NumberingInterval = pNumberingInterval;
             this.RomanNumbers = pRomanNumbers;
-            this.RomanNumbersSmallSize = pRomandNumbersSmallSize;
+            this.RomanNumbersSmallSize = pRomanNumbersSmallSize;
 
             // A null text falls back to "page/count". An empty string is kept as it is, and then
             // stamps nothing visible.
@@ -390,19 +390,16 @@ namespace RennoVo.BL
                 fontStyle += iTextSharp.text.Font.UNDERLINE;
             }
 
-            iTextSharp.text.BaseColor underlyingFontColor;
             // Only R, G and B are copied. The alpha of the WPF colour is dropped, so translucent
             // colours print opaque.
-            underlyingFontColor = new iTextSharp.text.BaseColor(formattedText.ForegroundColor.R, formattedText.ForegroundColor.G, formattedText.ForegroundColor.B);
+            iTextSharp.text.BaseColor underlyingFontColor = new iTextSharp.text.BaseColor(formattedText.ForegroundColor.R, formattedText.ForegroundColor.G, formattedText.ForegroundColor.B);
 
-            iTextSharp.text.Font result;
             // Registering the system font folders lets GetFont resolve installed family names. It
             // runs on every call, so each numbering pass rescans them.
             iTextSharp.text.FontFactory.RegisterDirectories();
             // Cp1252 limits the text to Western European characters. true asks for the font to be
             // embedded in the PDF.
-            result = iTextSharp.text.FontFactory.GetFont(formattedText.FontFamily, "Cp1252", true, (float)formattedText.FontSize, fontStyle, underlyingFontColor);
-            return result;
+            return iTextSharp.text.FontFactory.GetFont(formattedText.FontFamily, "Cp1252", true, (float)formattedText.FontSize, fontStyle, underlyingFontColor);
         }
 
         /// <summary>
@@ -411,58 +408,58 @@ namespace RennoVo.BL
         /// </summary>
         private static iTextSharp.text.Font CreateITextFont(RallavexFormattedText formattedText)
         {
-            iTextSharp.text.pdf.BaseFont bfTimes = null;
+            iTextSharp.text.pdf.BaseFont baseFont = null;
             // http://api.itextpdf.com/iTextSharp/itextsharp/text/FontFactory.html
 
             if (formattedText.FontFamily.Equals("Times", StringComparison.CurrentCultureIgnoreCase))
             {
-                bfTimes = iTextSharp.text.pdf.BaseFont.CreateFont(iTextSharp.text.pdf.BaseFont.TIMES_ROMAN, iTextSharp.text.pdf.BaseFont.CP1252, iTextSharp.text.pdf.BaseFont.EMBEDDED);
+                baseFont = iTextSharp.text.pdf.BaseFont.CreateFont(iTextSharp.text.pdf.BaseFont.TIMES_ROMAN, iTextSharp.text.pdf.BaseFont.CP1252, iTextSharp.text.pdf.BaseFont.EMBEDDED);
                 
                 if (formattedText.FontStyle == FontStyles.Italic &&
                     formattedText.FontWeight == FontWeights.Bold)
                 {
                     // times bold italic
-                    bfTimes = iTextSharp.text.pdf.BaseFont.CreateFont(iTextSharp.text.pdf.BaseFont.TIMES_BOLDITALIC, iTextSharp.text.pdf.BaseFont.CP1252, iTextSharp.text.pdf.BaseFont.EMBEDDED);
+                    baseFont = iTextSharp.text.pdf.BaseFont.CreateFont(iTextSharp.text.pdf.BaseFont.TIMES_BOLDITALIC, iTextSharp.text.pdf.BaseFont.CP1252, iTextSharp.text.pdf.BaseFont.EMBEDDED);
                 }
                 else if (formattedText.FontStyle == FontStyles.Italic)
                 {
-                    bfTimes = iTextSharp.text.pdf.BaseFont.CreateFont(iTextSharp.text.pdf.BaseFont.TIMES_ITALIC, iTextSharp.text.pdf.BaseFont.CP1252, iTextSharp.text.pdf.BaseFont.EMBEDDED);
+                    baseFont = iTextSharp.text.pdf.BaseFont.CreateFont(iTextSharp.text.pdf.BaseFont.TIMES_ITALIC, iTextSharp.text.pdf.BaseFont.CP1252, iTextSharp.text.pdf.BaseFont.EMBEDDED);
                 }
                 else if (formattedText.FontWeight == FontWeights.Bold)
                 {
-                    bfTimes = iTextSharp.text.pdf.BaseFont.CreateFont(iTextSharp.text.pdf.BaseFont.TIMES_BOLD, iTextSharp.text.pdf.BaseFont.CP1252, iTextSharp.text.pdf.BaseFont.EMBEDDED);
+                    baseFont = iTextSharp.text.pdf.BaseFont.CreateFont(iTextSharp.text.pdf.BaseFont.TIMES_BOLD, iTextSharp.text.pdf.BaseFont.CP1252, iTextSharp.text.pdf.BaseFont.EMBEDDED);
                 }
                 else
                 {
-                    bfTimes = iTextSharp.text.pdf.BaseFont.CreateFont(iTextSharp.text.pdf.BaseFont.TIMES_ROMAN, iTextSharp.text.pdf.BaseFont.CP1252, iTextSharp.text.pdf.BaseFont.EMBEDDED);
+                    baseFont = iTextSharp.text.pdf.BaseFont.CreateFont(iTextSharp.text.pdf.BaseFont.TIMES_ROMAN, iTextSharp.text.pdf.BaseFont.CP1252, iTextSharp.text.pdf.BaseFont.EMBEDDED);
                 }
             }
             else if (formattedText.FontFamily.Equals("Symbol", StringComparison.CurrentCultureIgnoreCase))
             {
-                bfTimes = iTextSharp.text.pdf.BaseFont.CreateFont(iTextSharp.text.pdf.BaseFont.SYMBOL, iTextSharp.text.pdf.BaseFont.CP1252, iTextSharp.text.pdf.BaseFont.EMBEDDED);
+                baseFont = iTextSharp.text.pdf.BaseFont.CreateFont(iTextSharp.text.pdf.BaseFont.SYMBOL, iTextSharp.text.pdf.BaseFont.CP1252, iTextSharp.text.pdf.BaseFont.EMBEDDED);
             }
             else if (formattedText.FontFamily.Equals("ZapfDingbats", StringComparison.CurrentCultureIgnoreCase))
             {
-                bfTimes = iTextSharp.text.pdf.BaseFont.CreateFont("ZapfDingbats", iTextSharp.text.pdf.BaseFont.CP1252, iTextSharp.text.pdf.BaseFont.EMBEDDED);
+                baseFont = iTextSharp.text.pdf.BaseFont.CreateFont("ZapfDingbats", iTextSharp.text.pdf.BaseFont.CP1252, iTextSharp.text.pdf.BaseFont.EMBEDDED);
             }
             else if (formattedText.FontFamily.Equals("Courier", StringComparison.CurrentCultureIgnoreCase))
             {
                 if (formattedText.FontStyle == FontStyles.Italic &&
                     formattedText.FontWeight == FontWeights.Bold)
                 {
-                    bfTimes = iTextSharp.text.pdf.BaseFont.CreateFont(iTextSharp.text.pdf.BaseFont.COURIER_BOLDOBLIQUE, iTextSharp.text.pdf.BaseFont.CP1252, iTextSharp.text.pdf.BaseFont.EMBEDDED);
+                    baseFont = iTextSharp.text.pdf.BaseFont.CreateFont(iTextSharp.text.pdf.BaseFont.COURIER_BOLDOBLIQUE, iTextSharp.text.pdf.BaseFont.CP1252, iTextSharp.text.pdf.BaseFont.EMBEDDED);
                 }
                 else if (formattedText.FontStyle == FontStyles.Italic)
                 {
-                    bfTimes = iTextSharp.text.pdf.BaseFont.CreateFont(iTextSharp.text.pdf.BaseFont.COURIER_OBLIQUE, iTextSharp.text.pdf.BaseFont.CP1252, iTextSharp.text.pdf.BaseFont.EMBEDDED);
+                    baseFont = iTextSharp.text.pdf.BaseFont.CreateFont(iTextSharp.text.pdf.BaseFont.COURIER_OBLIQUE, iTextSharp.text.pdf.BaseFont.CP1252, iTextSharp.text.pdf.BaseFont.EMBEDDED);
                 }
                 else if (formattedText.FontWeight == FontWeights.Bold)
                 {
-                    bfTimes = iTextSharp.text.pdf.BaseFont.CreateFont(iTextSharp.text.pdf.BaseFont.COURIER_BOLD, iTextSharp.text.pdf.BaseFont.CP1252, iTextSharp.text.pdf.BaseFont.EMBEDDED);
+                    baseFont = iTextSharp.text.pdf.BaseFont.CreateFont(iTextSharp.text.pdf.BaseFont.COURIER_BOLD, iTextSharp.text.pdf.BaseFont.CP1252, iTextSharp.text.pdf.BaseFont.EMBEDDED);
                 }
                 else
                 {
-                    bfTimes = iTextSharp.text.pdf.BaseFont.CreateFont(iTextSharp.text.pdf.BaseFont.COURIER, iTextSharp.text.pdf.BaseFont.CP1252, iTextSharp.text.pdf.BaseFont.EMBEDDED);
+                    baseFont = iTextSharp.text.pdf.BaseFont.CreateFont(iTextSharp.text.pdf.BaseFont.COURIER, iTextSharp.text.pdf.BaseFont.CP1252, iTextSharp.text.pdf.BaseFont.EMBEDDED);
                 }
             }
             else
@@ -470,19 +467,19 @@ namespace RennoVo.BL
                 if (formattedText.FontStyle == FontStyles.Italic &&
                     formattedText.FontWeight == FontWeights.Bold)
                 {
-                    bfTimes = iTextSharp.text.pdf.BaseFont.CreateFont(iTextSharp.text.pdf.BaseFont.HELVETICA_BOLDOBLIQUE, iTextSharp.text.pdf.BaseFont.CP1252, iTextSharp.text.pdf.BaseFont.EMBEDDED);
+                    baseFont = iTextSharp.text.pdf.BaseFont.CreateFont(iTextSharp.text.pdf.BaseFont.HELVETICA_BOLDOBLIQUE, iTextSharp.text.pdf.BaseFont.CP1252, iTextSharp.text.pdf.BaseFont.EMBEDDED);
                 }
                 else if (formattedText.FontStyle == FontStyles.Italic)
                 {
-                    bfTimes = iTextSharp.text.pdf.BaseFont.CreateFont(iTextSharp.text.pdf.BaseFont.HELVETICA_OBLIQUE, iTextSharp.text.pdf.BaseFont.CP1252, iTextSharp.text.pdf.BaseFont.EMBEDDED);
+                    baseFont = iTextSharp.text.pdf.BaseFont.CreateFont(iTextSharp.text.pdf.BaseFont.HELVETICA_OBLIQUE, iTextSharp.text.pdf.BaseFont.CP1252, iTextSharp.text.pdf.BaseFont.EMBEDDED);
                 }
                 else if (formattedText.FontWeight == FontWeights.Bold)
                 {
-                    bfTimes = iTextSharp.text.pdf.BaseFont.CreateFont(iTextSharp.text.pdf.BaseFont.HELVETICA_BOLD, iTextSharp.text.pdf.BaseFont.CP1252, iTextSharp.text.pdf.BaseFont.EMBEDDED);
+                    baseFont = iTextSharp.text.pdf.BaseFont.CreateFont(iTextSharp.text.pdf.BaseFont.HELVETICA_BOLD, iTextSharp.text.pdf.BaseFont.CP1252, iTextSharp.text.pdf.BaseFont.EMBEDDED);
                 }
                 else
                 {
-                    bfTimes = iTextSharp.text.pdf.BaseFont.CreateFont(iTextSharp.text.pdf.BaseFont.HELVETICA, iTextSharp.text.pdf.BaseFont.CP1252, iTextSharp.text.pdf.BaseFont.EMBEDDED);
+                    baseFont = iTextSharp.text.pdf.BaseFont.CreateFont(iTextSharp.text.pdf.BaseFont.HELVETICA, iTextSharp.text.pdf.BaseFont.CP1252, iTextSharp.text.pdf.BaseFont.EMBEDDED);
                 }
             }
 
@@ -509,14 +506,10 @@ namespace RennoVo.BL
                 fontStyle += iTextSharp.text.Font.UNDERLINE;
             }
 
-            iTextSharp.text.BaseColor underlyingFontColor;
-            underlyingFontColor = new iTextSharp.text.BaseColor(formattedText.ForegroundColor.R, formattedText.ForegroundColor.G, formattedText.ForegroundColor.B);
-
-            iTextSharp.text.Font result;
+            iTextSharp.text.BaseColor underlyingFontColor = new iTextSharp.text.BaseColor(formattedText.ForegroundColor.R, formattedText.ForegroundColor.G, formattedText.ForegroundColor.B);
 
             // The style bits are passed as well as the styled base font chosen above.
-            result = new iTextSharp.text.Font(bfTimes, (float)formattedText.FontSize, fontStyle, underlyingFontColor);
-            return result;
+            return new iTextSharp.text.Font(baseFont, (float)formattedText.FontSize, fontStyle, underlyingFontColor);
         }
     }
 }
