@@ -131,10 +131,6 @@ namespace Microsoft.SqlServer.Management.Smo
 
     public class Column
     {
-        public Column()
-        {
-        }
-
         public Column(Table table, string name)
         {
             Parent = table;

@@ -80,14 +80,13 @@ namespace Peldevio.ApplicationFramework.Applications.DatabaseViewer.ExportWizard
         /// <returns></returns>
         private Server GetServerReference()
         {
-            SqlConnection sqlConntection;            
             string connectionString = PrepareConnectionString();             
             try
             {
-                sqlConntection = new SqlConnection(connectionString);
+                SqlConnection sqlConnection = new SqlConnection(connectionString);
                 // Opened here, so wrong credentials or an unreachable server are reported below.
-                sqlConntection.Open();
-                return new Server(new ServerConnection(sqlConntection));
+                sqlConnection.Open();
+                return new Server(new ServerConnection(sqlConnection));
             }
             catch (Exception exc)
             {
@@ -157,14 +156,13 @@ namespace Peldevio.ApplicationFramework.Applications.DatabaseViewer.ExportWizard
         {
             //Database table to mimic original data table.
             Table table = new Table(database, originalDataTable.TableName);
-            Column column = new Column();
 
             //Copy structure
             foreach(DataColumn originalColumn in originalDataTable.Columns)
             {
                 // Columns are added in the same order as the DataTable's columns, because
                 // SqlBulkCopy maps columns by ordinal when no mappings are given.
-                column = new Column(table, originalColumn.ColumnName);                
+                Column column = new Column(table, originalColumn.ColumnName);                
                 column.DataType = GetDataType(originalColumn.DataType.ToString());
                 table.Columns.Add(column);
             }
@@ -273,9 +271,9 @@ namespace Peldevio.ApplicationFramework.Applications.DatabaseViewer.ExportWizard
             Cursor.Current = Cursors.WaitCursor;
             try
             {
-                SqlConnection sqlConntection = new SqlConnection(PrepareConnectionString());
-                sqlConntection.Open();
-                sqlConntection.Close();
+                SqlConnection sqlConnection = new SqlConnection(PrepareConnectionString());
+                sqlConnection.Open();
+                sqlConnection.Close();
                 MessageBox.Show("Connection succesful!");              
             } catch(Exception exc)
             {
