@@ -40,7 +40,7 @@ namespace PdfSplitAndMergeWPF
 
             if (System.Environment.OSVersion.Version.Major < 6 || !NonClientRegionAPI.DwmIsCompositionEnabled())
             {
-                int captionHeight = (int)System.Windows.Forms.SystemInformation.CaptionHeight;
+                int captionHeight = System.Windows.Forms.SystemInformation.CaptionHeight;
                 NLogger.Instance.Log("Window caption height: " + captionHeight, LogType.DEBUG);
                 this.Ribbon.Margin = new Thickness(0, -captionHeight, 0, 0);
                 this.LayoutRoot.Background = new SolidColorBrush(Color.FromRgb(0xDF, 0xE9, 0xF5));
@@ -141,8 +141,6 @@ namespace PdfSplitAndMergeWPF
             /// Dwm extend frame for win>=vista
             if (System.Environment.OSVersion.Version.Major >= 6 && NonClientRegionAPI.DwmIsCompositionEnabled())
             {
-                IntPtr applicationByPid = new WindowInteropHelper(App.Current.MainWindow).Handle;
-
                 try
                 {
                     IntPtr windowHandle = new WindowInteropHelper(this).Handle;
@@ -321,12 +319,12 @@ namespace PdfSplitAndMergeWPF
         {
         }
 
-        private void RibbonButton_Click_1(object sender, RoutedEventArgs e)
+        private void ribbonButtonRefresh_Click(object sender, RoutedEventArgs e)
         {
             Console.WriteLine("1 - mainWindowViewModel.Dpi = " + mainWindowViewModel.Dpi);
             Console.WriteLine("1 - mainWindowViewModel.JpegQuality = " + mainWindowViewModel.JpegQuality);
             this.ribbonButtonRefresh.Focus();
-            intUpDOwnDpi.GetBindingExpression(Microsoft.Windows.Controls.IntegerUpDown.ValueProperty).UpdateSource();
+            intUpDownDpi.GetBindingExpression(Microsoft.Windows.Controls.IntegerUpDown.ValueProperty).UpdateSource();
             intUpDownQuality.GetBindingExpression(Microsoft.Windows.Controls.IntegerUpDown.ValueProperty).UpdateSource();
             Console.WriteLine("2 - mainWindowViewModel.Dpi = " + mainWindowViewModel.Dpi);
             Console.WriteLine("2 - mainWindowViewModel.JpegQuality = " + mainWindowViewModel.JpegQuality);
@@ -337,7 +335,7 @@ namespace PdfSplitAndMergeWPF
             Console.WriteLine("1 - mainWindowViewModel.Dpi = " + mainWindowViewModel.Dpi);
             Console.WriteLine("1 - mainWindowViewModel.JpegQuality = " + mainWindowViewModel.JpegQuality);
             this.ribbonButtonGeneratePDF.Focus();
-            intUpDOwnDpi.GetBindingExpression(Microsoft.Windows.Controls.IntegerUpDown.ValueProperty).UpdateSource();
+            intUpDownDpi.GetBindingExpression(Microsoft.Windows.Controls.IntegerUpDown.ValueProperty).UpdateSource();
             intUpDownQuality.GetBindingExpression(Microsoft.Windows.Controls.IntegerUpDown.ValueProperty).UpdateSource();
             Console.WriteLine("2 - mainWindowViewModel.Dpi = " + mainWindowViewModel.Dpi);
             Console.WriteLine("2 - mainWindowViewModel.JpegQuality = " + mainWindowViewModel.JpegQuality);
@@ -393,7 +391,7 @@ namespace PdfSplitAndMergeWPF
         {
             this.ribbonButtonOptimizeDPI.Focus();
             intUpDownMaxFileSize.GetBindingExpression(Microsoft.Windows.Controls.IntegerUpDown.ValueProperty).UpdateSource();
-            intUpDOwnDpi.GetBindingExpression(Microsoft.Windows.Controls.IntegerUpDown.ValueProperty).UpdateSource();
+            intUpDownDpi.GetBindingExpression(Microsoft.Windows.Controls.IntegerUpDown.ValueProperty).UpdateSource();
             intUpDownQuality.GetBindingExpression(Microsoft.Windows.Controls.IntegerUpDown.ValueProperty).UpdateSource();
         }
 
@@ -401,7 +399,7 @@ namespace PdfSplitAndMergeWPF
         {
             this.ribbonButtonOptimizeJpegQuality.Focus();
             intUpDownMaxFileSize.GetBindingExpression(Microsoft.Windows.Controls.IntegerUpDown.ValueProperty).UpdateSource();
-            intUpDOwnDpi.GetBindingExpression(Microsoft.Windows.Controls.IntegerUpDown.ValueProperty).UpdateSource();
+            intUpDownDpi.GetBindingExpression(Microsoft.Windows.Controls.IntegerUpDown.ValueProperty).UpdateSource();
             intUpDownQuality.GetBindingExpression(Microsoft.Windows.Controls.IntegerUpDown.ValueProperty).UpdateSource();
         }
 

@@ -130,11 +130,11 @@ namespace PdfSplitAndMergeWPF.View
 
             // Tags outside Filename, FileSize and Resolution change the adorner but do not sort.
             if (sortBy.Equals("Filename", StringComparison.CurrentCultureIgnoreCase))
-                mainWindowViewModel.SortImagesBy<string>(foo => foo.Filename, newDir);
+                mainWindowViewModel.SortImagesBy<string>(image => image.Filename, newDir);
             else if (sortBy.Equals("FileSize", StringComparison.CurrentCultureIgnoreCase))
-                mainWindowViewModel.SortImagesBy<long>(foo => foo.FileLength, newDir);
+                mainWindowViewModel.SortImagesBy<long>(image => image.FileLength, newDir);
             else if (sortBy.Equals("Resolution", StringComparison.CurrentCultureIgnoreCase))
-                mainWindowViewModel.SortImagesBy<long>(foo => foo.PixelCount, newDir);
+                mainWindowViewModel.SortImagesBy<long>(image => image.PixelCount, newDir);
         }
 
     }

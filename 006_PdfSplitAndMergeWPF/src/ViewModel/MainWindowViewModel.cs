@@ -1102,7 +1102,7 @@ namespace PdfSplitAndMergeWPF.ViewModel
         {
             foreach (string filename in files)
             {
-                this.AddFile(@filename);
+                this.AddFile(filename);
             }
         }
 
@@ -1194,9 +1194,9 @@ namespace PdfSplitAndMergeWPF.ViewModel
                 if (CanSwitchWithPreviousPage)
                 {
                     int originalIndex = ImagesSelectedIndex;
-                    ImageModel doc = Images[originalIndex];
+                    ImageModel image = Images[originalIndex];
                     Images.RemoveAt(originalIndex);
-                    Images.Insert(originalIndex - 1, doc);
+                    Images.Insert(originalIndex - 1, image);
                     NotifyPropertyChanged("Files");
                     // The backing field is written directly, skipping the setter's deselect/select
                     // pass and zoom reset. The moved item keeps its own IsSelected flag, so the
@@ -1241,9 +1241,9 @@ namespace PdfSplitAndMergeWPF.ViewModel
                 if (CanSwitchWithNextPage)
                 {
                     int originalIndex = ImagesSelectedIndex;
-                    ImageModel doc = Images[originalIndex];
+                    ImageModel image = Images[originalIndex];
                     Images.RemoveAt(originalIndex);
-                    Images.Insert(originalIndex + 1, doc);
+                    Images.Insert(originalIndex + 1, image);
                     NotifyPropertyChanged("Files");
 
                     // The backing field is written directly, as in SwitchWithPreviousPage, so the
@@ -1297,8 +1297,8 @@ namespace PdfSplitAndMergeWPF.ViewModel
                         int lastSelectedIndex = ImagesSelectedIndex;
                         if (SelectedImages.Count() > 0)
                         {
-                            var doc = SelectedImages.First();
-                            Images.Remove(doc);
+                            var image = SelectedImages.First();
+                            Images.Remove(image);
                         }
                         if (lastSelectedIndex < Images.Count)
                         {
@@ -2117,13 +2117,11 @@ namespace PdfSplitAndMergeWPF.ViewModel
             // they stay exclusive. Settings stores the inverse, SaveSinglePDFFile.
             set
             {
-                {
-                    this._oneFilePerPage = value;
-                    new Settings() { SaveSinglePDFFile = !this._oneFilePerPage }.Save();
-                    NotifyPropertyChanged("OneFilePerPageIsChecked");
-                    NotifyPropertyChanged("SinglePDFFileIsChecked");
-                    NotifyPropertyChanged("TextBoxDestinationFilenameIsEnabled");
-                }
+                this._oneFilePerPage = value;
+                new Settings() { SaveSinglePDFFile = !this._oneFilePerPage }.Save();
+                NotifyPropertyChanged("OneFilePerPageIsChecked");
+                NotifyPropertyChanged("SinglePDFFileIsChecked");
+                NotifyPropertyChanged("TextBoxDestinationFilenameIsEnabled");
             }
         }
 
@@ -2136,13 +2134,11 @@ namespace PdfSplitAndMergeWPF.ViewModel
             // The mirror of OneFilePerPageIsChecked. Both read and write the same field.
             set
             {
-                {
-                    this._oneFilePerPage = !value;
-                    new Settings() { SaveSinglePDFFile = !this._oneFilePerPage }.Save();
-                    NotifyPropertyChanged("OneFilePerPageIsChecked");
-                    NotifyPropertyChanged("SinglePDFFileIsChecked");
-                    NotifyPropertyChanged("TextBoxDestinationFilenameIsEnabled");
-                }
+                this._oneFilePerPage = !value;
+                new Settings() { SaveSinglePDFFile = !this._oneFilePerPage }.Save();
+                NotifyPropertyChanged("OneFilePerPageIsChecked");
+                NotifyPropertyChanged("SinglePDFFileIsChecked");
+                NotifyPropertyChanged("TextBoxDestinationFilenameIsEnabled");
             }
         }
 
@@ -2294,11 +2290,11 @@ namespace PdfSplitAndMergeWPF.ViewModel
                 // 595x842 points it is about 0.707. For landscape it is the inverse, about 1.415.
                 if (this.PageOrientation != PageOrientation.Portrait)
                 {
-                    pageRatio = (double)this.PaperSize.Height / (double)this.PaperSize.Width;
+                    pageRatio = this.PaperSize.Height / this.PaperSize.Width;
                 }
                 else
                 {
-                    pageRatio = (double)this.PaperSize.Width / (double)this.PaperSize.Height;
+                    pageRatio = this.PaperSize.Width / this.PaperSize.Height;
                 }
 
                 double templateRatio = pageRatio;
@@ -2306,15 +2302,15 @@ namespace PdfSplitAndMergeWPF.ViewModel
                 // The 21 units are subtracted from the grid height before sizing. With the default
                 // height of 297 and A4 portrait, the thumbnail is 276 high and (int)(0.707*276) =
                 // 195 wide.
-                var t_height = (int)(this.TemplateGridHeight - 21);
-                var t_width = (int)(templateRatio * (this.TemplateGridHeight - 21));
+                var thumbnailHeight = (int)(this.TemplateGridHeight - 21);
+                var thumbnailWidth = (int)(templateRatio * (this.TemplateGridHeight - 21));
 
                 // The margins are scaled against the full grid height, not the height reduced by
                 // 21 that is used for the thumbnail itself.
                 Thickness margin = GetMarginForResolution(ImageMargin, this.PageWidthMm, this.PageHeightMm, templateRatio * this.TemplateGridHeight, this.TemplateGridHeight);
                 if (this.PageViewModel != null)
                 {
-                    var result = this.PageViewModel.RecomputeDoWork(Images, t_width, t_height, Columns, Rows, margin, this.PageBackgroundColor, showHelpGrid, backgroundWorker);
+                    var result = this.PageViewModel.RecomputeDoWork(Images, thumbnailWidth, thumbnailHeight, Columns, Rows, margin, this.PageBackgroundColor, showHelpGrid, backgroundWorker);
                     if (result != null)
                     {
                         this.PageViewModel.Pages.Clear();
@@ -2339,8 +2335,7 @@ namespace PdfSplitAndMergeWPF.ViewModel
             double top = marginMm.Top / pageHeightMm;
             double right = marginMm.Right / pageWidthMm;
             double bottom = marginMm.Bottom / pageHeightMm;
-            var result = new Thickness(left * resX, top * resY, right * resX, bottom * resY);
-            return result;
+            return new Thickness(left * resX, top * resY, right * resX, bottom * resY);
         }
 
         /// <summary>
@@ -2380,18 +2375,18 @@ namespace PdfSplitAndMergeWPF.ViewModel
                             int numberOfPages = bitmap.GetFrameCount(System.Drawing.Imaging.FrameDimension.Page);
                             for (int i = 0; i < numberOfPages; i++)
                             {
-                                TiffImageModel document = new TiffImageModel(filename, i, numberOfPages);
-                                document.IsSelected = true;
-                                Images.Add(document);
+                                TiffImageModel image = new TiffImageModel(filename, i, numberOfPages);
+                                image.IsSelected = true;
+                                Images.Add(image);
                                 ImagesSelectedIndex = Images.Count - 1;
                             }
                             bitmap.Dispose();
                         }
                         else
                         {
-                            ImageModel document = new ImageModel(filename);
-                            document.IsSelected = true;
-                            Images.DoAdd(document);
+                            ImageModel image = new ImageModel(filename);
+                            image.IsSelected = true;
+                            Images.DoAdd(image);
                             ImagesSelectedIndex = Images.Count - 1;
                         }
 
@@ -2441,9 +2436,9 @@ namespace PdfSplitAndMergeWPF.ViewModel
         }
         private void DeselectAll()
         {
-            foreach (ImageModel doc in Images)
+            foreach (ImageModel image in Images)
             {
-                doc.IsSelected = false;
+                image.IsSelected = false;
             }
         }
 
@@ -2540,9 +2535,9 @@ namespace PdfSplitAndMergeWPF.ViewModel
 
         public void UnselectAll()
         {
-            foreach (ImageModel document in this.Images)
+            foreach (ImageModel image in this.Images)
             {
-                document.IsSelected = false;
+                image.IsSelected = false;
             }
             this.ImagesSelectedIndex = -1;
             
@@ -2558,18 +2553,18 @@ namespace PdfSplitAndMergeWPF.ViewModel
             {
                 var orderedImages = Images.OrderBy(sortingFunction).ToList();
                 this.Images.Clear();
-                foreach (ImageModel doc in orderedImages)
+                foreach (ImageModel image in orderedImages)
                 {
-                    this.Images.Add(doc);
+                    this.Images.Add(image);
                 }
             }
             else
             {
                 var orderedImages = Images.OrderByDescending(sortingFunction).ToList();
                 this.Images.Clear();
-                foreach (ImageModel doc in orderedImages)
+                foreach (ImageModel image in orderedImages)
                 {
-                    this.Images.Add(doc);
+                    this.Images.Add(image);
                 }
             }
 
@@ -2638,17 +2633,15 @@ namespace PdfSplitAndMergeWPF.ViewModel
         /// </summary>
         internal void ChangeIsSelectedProperty(object item,bool isSelected)
         {
-            var doc = item as ImageModel;
-            if(doc != null)
+            var image = item as ImageModel;
+            if(image != null)
             {
-                    {
-                        var docs = Images.Where(doc1 => doc1 == doc);
-                        if (docs.Count() > 0)
-                        {
-                            docs.First().IsSelected = isSelected;
-                        }
-                    }
+                var matches = Images.Where(candidate => candidate == image);
+                if (matches.Count() > 0)
+                {
+                    matches.First().IsSelected = isSelected;
                 }
+            }
 
             NotifyPropertyChanged("ImagesSelectedIndex");
             NotifyPropertyChanged("SelectedImages");
@@ -2664,8 +2657,7 @@ namespace PdfSplitAndMergeWPF.ViewModel
         {
             get
             {
-                var result = this.Images.Where(doc => doc.IsSelected);
-                return result;
+                return this.Images.Where(image => image.IsSelected);
             }
         }
 
@@ -2676,13 +2668,13 @@ namespace PdfSplitAndMergeWPF.ViewModel
         {
             get
             {
-                ImageModel document = null;
+                ImageModel image = null;
                 var selectedImages = this.SelectedImages;
                 if (selectedImages.Count()>0)
                 {
-                    document = selectedImages.First();
+                    image = selectedImages.First();
                 }
-                return document;
+                return image;
             }
         }
 

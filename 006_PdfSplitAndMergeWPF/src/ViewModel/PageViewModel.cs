@@ -240,8 +240,7 @@ namespace PdfSplitAndMergeWPF.ViewModel
 
             // Height is recomputed from the width so the box keeps the image aspect even after the
             // integer truncation above.
-            Rectangle result = new Rectangle((int)x, (int)y, width, (int)(width / imageAspect));
-            return result;
+            return new Rectangle((int)x, (int)y, width, (int)(width / imageAspect));
         }
 
         public double ListViewPagesHeight
