@@ -43,7 +43,7 @@ namespace ElvoZa.Model
         /// This is set only if user password not set or if owner-password instead of user-password was entered
         /// </summary>
         [XmlIgnore]
-        public string ownerPassword { get; private set; }
+        public string OwnerPassword { get; private set; }
 
         /// <summary>
         /// Used by XML deserialization and by templates. It opens no file and performs no
@@ -56,7 +56,7 @@ namespace ElvoZa.Model
 
         /// <summary>
         /// Fields are reset to empty strings rather than null so string searches on them work.
-        /// FullPath and ownerPassword are left as they are.
+        /// FullPath and OwnerPassword are left as they are.
         /// </summary>
         public void Clear()
         {
@@ -90,7 +90,7 @@ namespace ElvoZa.Model
 
             FullPath = fullPath;
             Password = password;
-            ownerPassword = null;
+            OwnerPassword = null;
             RefreshDocInfo();
         }
 
@@ -105,10 +105,10 @@ namespace ElvoZa.Model
 
             try
             {
-                if (ownerPassword != null)
+                if (OwnerPassword != null)
                 {
                     // try to open with owner password
-                    pdfDocument = PdfReader.Open(FullPath, ownerPassword, openMode);
+                    pdfDocument = PdfReader.Open(FullPath, OwnerPassword, openMode);
                 }
                 else if (Password != null)
                 {
@@ -136,11 +136,11 @@ namespace ElvoZa.Model
                 {
                     // is password required or was entered an incorrect password?
 
-                    ownerPassword = PasswordDialogService.ShowOwnerPasswordDialog(System.IO.Path.GetFileName(FullPath));
+                    OwnerPassword = PasswordDialogService.ShowOwnerPasswordDialog(System.IO.Path.GetFileName(FullPath));
 
                     // The recursive call prompts again after each wrong password until the dialog
                     // returns null.
-                    if (ownerPassword != null)
+                    if (OwnerPassword != null)
                     {
                         // try again
                         return Open(openMode);

@@ -174,12 +174,7 @@ namespace ElvoZa.Model
         {
             get
             {
-                bool isEnabled = false;
-                if (AuthorIsEnabled && CreatorIsEnabled && KeywordsIsEnabled && CreationDateIsEnabled && ModificationDateIsEnabled && ProducerIsEnabled && SubjectIsEnabled && TitleIsEnabled)
-                {
-                    isEnabled = true;
-                }
-                return isEnabled;
+                return AuthorIsEnabled && CreatorIsEnabled && KeywordsIsEnabled && CreationDateIsEnabled && ModificationDateIsEnabled && ProducerIsEnabled && SubjectIsEnabled && TitleIsEnabled;
             }
             set
             {

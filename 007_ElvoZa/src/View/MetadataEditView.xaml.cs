@@ -38,7 +38,7 @@ namespace ElvoZa.View
         /// Inserts the file name placeholder. The other handlers below do the same for their own
         /// placeholders.
         /// </summary>
-        private void MenuItem_Click(object sender, RoutedEventArgs e)
+        private void MenuItemInsertFilename_Click(object sender, RoutedEventArgs e)
         {
             InsertString(sender, Definitions.FilenamePlaceholder);
         }
@@ -53,7 +53,7 @@ namespace ElvoZa.View
             InsertString(sender, Definitions.AuthorPlaceholder);
         }
 
-        private void MenuItemInsertSubjectTitle_Click(object sender, RoutedEventArgs e)
+        private void MenuItemInsertSubject_Click(object sender, RoutedEventArgs e)
         {
             InsertString(sender, Definitions.SubjectPlaceholder);
         }
@@ -160,15 +160,8 @@ namespace ElvoZa.View
         /// </summary>
         internal void RefreshBindings()
         {
-            {
-                var binding = this.dateTimePickerCreationDate.GetBindingExpression(Xceed.Wpf.Toolkit.DateTimePicker.ValueProperty);
-                binding.UpdateSource();
-            }
-
-            {
-                var binding = this.dateTimePickerModificationDate.GetBindingExpression(Xceed.Wpf.Toolkit.DateTimePicker.ValueProperty);
-                binding.UpdateSource();
-            }
+            this.dateTimePickerCreationDate.GetBindingExpression(Xceed.Wpf.Toolkit.DateTimePicker.ValueProperty).UpdateSource();
+            this.dateTimePickerModificationDate.GetBindingExpression(Xceed.Wpf.Toolkit.DateTimePicker.ValueProperty).UpdateSource();
         }
     }
 }

@@ -21,7 +21,7 @@ using System.Linq;
 using System.Text;
 using System.Windows;
 using System.Windows.Input;
-using mf = System.Windows.Forms;
+using WinForms = System.Windows.Forms;
 
 namespace ElvoZa.ViewModel
 {
@@ -148,18 +148,18 @@ namespace ElvoZa.ViewModel
                 // folder until the next start clears it.
                 ResetUndoInformation();
 
-                HashSet<string> modifedFiles = new HashSet<string>();
+                HashSet<string> modifiedFiles = new HashSet<string>();
 
                 foreach (Document document in this.Documents)
                 {
                     // Search and replace runs after the properties are written and sees the file
                     // as just saved; it shares the same set, so a file is listed once however many
                     // steps touched it.
-                    ProcessDocument(modifedFiles, document);
+                    ProcessDocument(modifiedFiles, document);
 
                     if (this.SearchAndReplaceIsEnabled)
                     {
-                        SearchAndReplaceBL.SearchAndReplaceInDocument(modifedFiles, document, this.SearchFor, this.ReplaceWith);
+                        SearchAndReplaceBL.SearchAndReplaceInDocument(modifiedFiles, document, this.SearchFor, this.ReplaceWith);
                     }
                 }
 
@@ -167,10 +167,10 @@ namespace ElvoZa.ViewModel
                 this.RefreshDocumentsInfo();
 
                 // The balloon is shown only when at least one file was recorded as modified.
-                if (modifedFiles != null && modifedFiles.Count > 0)
+                if (modifiedFiles != null && modifiedFiles.Count > 0)
                 {
                     StringBuilder sb = new StringBuilder();
-                    foreach (string itemStr in modifedFiles)
+                    foreach (string itemStr in modifiedFiles)
                     {
                         sb.Append("- " + Path.GetFileName(itemStr) + "\r\n");
                     }
@@ -181,7 +181,7 @@ namespace ElvoZa.ViewModel
             }
         }
 
-        private void ProcessDocument(HashSet<string> modifedFiles, Document document)
+        private void ProcessDocument(HashSet<string> modifiedFiles, Document document)
         {
             try
             {
@@ -189,8 +189,7 @@ namespace ElvoZa.ViewModel
 
                 if (this.DocumentTemplate.TitleIsEnabled)
                 {
-                    string newTitle = SubstitutePlaceholders(this.DocumentTemplate.Title, document.Filename, pdfDoc);
-                    pdfDoc.Info.Title = newTitle;
+                    pdfDoc.Info.Title = SubstitutePlaceholders(this.DocumentTemplate.Title, document.Filename, pdfDoc);
                 }
 
                 if (this.DocumentTemplate.AuthorIsEnabled)
@@ -260,8 +259,8 @@ namespace ElvoZa.ViewModel
                         CanUndo = true;
 
                         // Only a file whose swap succeeded is named in the success balloon.
-                        if (!modifedFiles.Contains(document.FullPath))
-                            modifedFiles.Add(document.FullPath);
+                        if (!modifiedFiles.Contains(document.FullPath))
+                            modifiedFiles.Add(document.FullPath);
                     }
                     catch (IOException)
                     {
@@ -347,25 +346,25 @@ namespace ElvoZa.ViewModel
             {
                 ResetUndoInformation();
 
-                HashSet<string> modifedFiles = new HashSet<string>();
+                HashSet<string> modifiedFiles = new HashSet<string>();
 
                 foreach (Document document in this.SelectedDocuments)
                 {
-                    ProcessDocument(modifedFiles, document);
+                    ProcessDocument(modifiedFiles, document);
 
                     if (this.SearchAndReplaceIsEnabled)
                     {
-                        SearchAndReplaceBL.SearchAndReplaceInDocument(modifedFiles, document, this.SearchFor, this.ReplaceWith);
+                        SearchAndReplaceBL.SearchAndReplaceInDocument(modifiedFiles, document, this.SearchFor, this.ReplaceWith);
                     }
                 }
 
                 //Refresh values in list
                 this.RefreshDocumentsInfo();
 
-                if (modifedFiles != null && modifedFiles.Count > 0)
+                if (modifiedFiles != null && modifiedFiles.Count > 0)
                 {
                     StringBuilder sb = new StringBuilder();
-                    foreach (string itemStr in modifedFiles)
+                    foreach (string itemStr in modifiedFiles)
                     {
                         sb.Append("- " + Path.GetFileName(itemStr) + "\r\n");
                     }
@@ -626,13 +625,13 @@ namespace ElvoZa.ViewModel
         {
             try
             {
-                mf.FolderBrowserDialog fbd = new mf.FolderBrowserDialog();
+                WinForms.FolderBrowserDialog fbd = new WinForms.FolderBrowserDialog();
                 fbd.RootFolder = Environment.SpecialFolder.Desktop;
                 fbd.Description = "";
 
-                mf.DialogResult dr = fbd.ShowDialog();
+                WinForms.DialogResult dr = fbd.ShowDialog();
 
-                if (dr == mf.DialogResult.OK)
+                if (dr == WinForms.DialogResult.OK)
                 {
                     string selectedPath = fbd.SelectedPath;
 
@@ -803,9 +802,7 @@ namespace ElvoZa.ViewModel
             {
                 if (result.HasValue && result.Value == true)
                 {
-                    string path = sfd.FileName;
-
-                    MetadataBL.SaveMetadata(path, this.DocumentTemplate);
+                    MetadataBL.SaveMetadata(sfd.FileName, this.DocumentTemplate);
                 }
             }
         }
@@ -918,10 +915,9 @@ namespace ElvoZa.ViewModel
         {
             get
             {
-                var result = from doc in this.Documents
-                             where doc.IsSelected
-                             select doc;
-                return result;
+                return from doc in this.Documents
+                       where doc.IsSelected
+                       select doc;
             }
         }
 
@@ -944,8 +940,7 @@ namespace ElvoZa.ViewModel
 
                 if (result.Count() > 0)
                 {
-                    var doc = result.First();
-                    doc.IsSelected = isSelected;
+                    result.First().IsSelected = isSelected;
                 }
             }
             // Selection changes do not raise notifications through the command state on their own,

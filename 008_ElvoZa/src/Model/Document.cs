@@ -14,7 +14,7 @@ namespace ElvoZa.Model
         {
             Clear();
             Password = pPassword;
-            ownerPassword = pOwnerPassword;
+            OwnerPassword = pOwnerPassword;
         }
 
         public int PageCount
