@@ -19,7 +19,7 @@ namespace ElvoZa.ViewModel
   [Serializable]
   public class NumberingViewModel : BaseViewModel
   {
-    private bool _overWriteExistingFiles;
+    private bool _overwriteExistingFiles;
     private RallavexFormattedText _formattedText;
     private HorizontalAlignmentWithTranslation _selectedTextHorizontalAlignment;
     private VerticalAlignmentWithTranslation _selectedTextVerticalAlignment;
@@ -128,24 +128,24 @@ namespace ElvoZa.ViewModel
       // reaches the caller.
       using (var stream = new System.IO.FileStream(filename, System.IO.FileMode.Open))
       {
-        var obj = (NumberingViewModel)serializer.Deserialize(stream);
-        if (obj != null)
+        var loaded = (NumberingViewModel)serializer.Deserialize(stream);
+        if (loaded != null)
         {
-          ManualTextOffsetX = obj.ManualTextOffsetX;
-          ManualTextOffsetY = obj.ManualTextOffsetY;
-          TextOpacity = obj.TextOpacity;
+          ManualTextOffsetX = loaded.ManualTextOffsetX;
+          ManualTextOffsetY = loaded.ManualTextOffsetY;
+          TextOpacity = loaded.TextOpacity;
           // Takes over the deserialised text object itself rather than copying its fields.
-          FormattedText = obj.FormattedText;
-          StartPage = obj.StartPage;
-          EndPage = obj.EndPage;
-          NumberingOffset = obj.NumberingOffset;
-          NumberingInterval = obj.NumberingInterval;
+          FormattedText = loaded.FormattedText;
+          StartPage = loaded.StartPage;
+          EndPage = loaded.EndPage;
+          NumberingOffset = loaded.NumberingOffset;
+          NumberingInterval = loaded.NumberingInterval;
           // Looks up the stored enum values in this instance's own lists, so the bound selection
           // is an entry the combo boxes actually contain.
-          LoadTextHorizontalAlignmentsFromObject(obj);
-          LoadTextVerticalAlignmentsFromObject(obj);
-          LoadNumberingTypeFromObject(obj);
-          OverwriteExistingFiles = obj.OverwriteExistingFiles;
+          LoadTextHorizontalAlignmentsFromObject(loaded);
+          LoadTextVerticalAlignmentsFromObject(loaded);
+          LoadNumberingTypeFromObject(loaded);
+          OverwriteExistingFiles = loaded.OverwriteExistingFiles;
         }
       }
     }
@@ -162,13 +162,13 @@ namespace ElvoZa.ViewModel
 
     public bool OverwriteExistingFiles
     {
-      get { return _overWriteExistingFiles; }
+      get { return _overwriteExistingFiles; }
       set
       {
         // Setters return early on an unchanged value, so reassigning the same value neither saves
         // nor notifies.
-        if (value == _overWriteExistingFiles) return;
-        _overWriteExistingFiles = value;
+        if (value == _overwriteExistingFiles) return;
+        _overwriteExistingFiles = value;
         NotifyPropertyChanged("OverwriteExistingFiles");
       }
     }
@@ -297,8 +297,7 @@ namespace ElvoZa.ViewModel
         // * 2.55 = 255, and 50 * 2.55 = 127.5, which the cast truncates to 127. This stays in byte
         // range only because the TextOpacity setter clamps to 0..100.
         var value = (byte)(TextOpacity * 2.55f);
-        var result = Color.FromArgb(value, value, value, value);
-        return result;
+        return Color.FromArgb(value, value, value, value);
       }
     }
 
