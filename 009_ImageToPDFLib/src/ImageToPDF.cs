@@ -135,7 +135,7 @@ namespace ImageToPDFLib
         {
             try
             {
-                Action r = () =>
+                Action closeDialog = () =>
                 {
                     if (progressDialog != null)
                     {
@@ -144,7 +144,7 @@ namespace ImageToPDFLib
                 };
 
                 // Queued on the UI thread, where the dialog was created.
-                Application.Current.Dispatcher.BeginInvoke(r);
+                Application.Current.Dispatcher.BeginInvoke(closeDialog);
 
                 // Only a cancel from the progress dialog sets this flag; a run that made no PDF has
                 // nothing to open either.
@@ -247,7 +247,7 @@ namespace ImageToPDFLib
 
                 // each image adds two steps to the progress bar: imaging and drawing
                 double progressBarValueIncrementPerTask = 100.0 / (images.Count) / 2.0;
-                int prog2 = 0;
+                int progressValue = 0;
 
                 // An image-sized page holds exactly one image, so the grid is forced to 1×1.
                 if (param.PageSizeIsImageSize)
@@ -304,14 +304,14 @@ namespace ImageToPDFLib
                             {
                                 // The step is truncated. E.g. 8 images give 6.25, counted as 6, so
                                 // the bar ends at 96 rather than 100.
-                                prog2 = prog2 + (int)progressBarValueIncrementPerTask;
+                                progressValue = progressValue + (int)progressBarValueIncrementPerTask;
                                 if (backgroundWorker != null)
                                 {
                                     if (backgroundWorker.CancellationPending)
                                     {
                                         return false;
                                     }
-                                    backgroundWorker.ReportProgress(prog2);
+                                    backgroundWorker.ReportProgress(progressValue);
                                 }
 
                                 ShowProgress("Processing " + images[currentIndex].Name);
@@ -354,8 +354,7 @@ namespace ImageToPDFLib
 
                                 double pageWidth = (double)page.Width;
                                 double pageHeight = (double)page.Height;
-                                double resX = pageWidth / pageHeight;
-
+                
                                 // E.g. a 595 pt page with 2 columns: each cell is 297.5 wide and
                                 // column 1 starts at 297.5.
                                 double left = c * (pageWidth / param.Columns);
@@ -447,14 +446,14 @@ namespace ImageToPDFLib
                                     graphics.DrawRectangle(XPens.LightGray, box);
                                 }
                                 
-                                prog2 = prog2 + (int)progressBarValueIncrementPerTask;
+                                progressValue = progressValue + (int)progressBarValueIncrementPerTask;
                                 if (backgroundWorker != null)
                                 {
                                     if (backgroundWorker.CancellationPending)
                                     {
                                         return false;
                                     }
-                                    backgroundWorker.ReportProgress(prog2);
+                                    backgroundWorker.ReportProgress(progressValue);
                                 }
                                 // With native resolution and an image-sized page, the image is
                                 // drawn at its own size from the origin. It matches the page
@@ -580,10 +579,10 @@ namespace ImageToPDFLib
             Thickness margin = new Thickness(0, 0, 0, 0);
             try
             {
-                double widthCm = param.PageOrientation == PageOrientation.Portrait ? XUnit.FromPoint(PageSizeConverter.ToSize(param.PageSize).Width).Millimeter : XUnit.FromPoint(PageSizeConverter.ToSize(param.PageSize).Height).Millimeter;
-                double heightCm = param.PageOrientation == PageOrientation.Portrait ? XUnit.FromPoint(PageSizeConverter.ToSize(param.PageSize).Height).Millimeter : XUnit.FromPoint(PageSizeConverter.ToSize(param.PageSize).Width).Millimeter;
+                double widthMm = param.PageOrientation == PageOrientation.Portrait ? XUnit.FromPoint(PageSizeConverter.ToSize(param.PageSize).Width).Millimeter : XUnit.FromPoint(PageSizeConverter.ToSize(param.PageSize).Height).Millimeter;
+                double heightMm = param.PageOrientation == PageOrientation.Portrait ? XUnit.FromPoint(PageSizeConverter.ToSize(param.PageSize).Height).Millimeter : XUnit.FromPoint(PageSizeConverter.ToSize(param.PageSize).Width).Millimeter;
 
-                margin = GetMarginForResolution(param.Margin, widthCm, heightCm, page.Width, page.Height);
+                margin = GetMarginForResolution(param.Margin, widthMm, heightMm, page.Width, page.Height);
             }
             catch (Exception ex)
             {
@@ -594,9 +593,9 @@ namespace ImageToPDFLib
             return margin;
         }
 
-        private static void ShowProgress(string p)
+        private static void ShowProgress(string text)
         {
-            Console.WriteLine(p);
+            Console.WriteLine(text);
         }
 
         /// <summary>
@@ -611,27 +610,25 @@ namespace ImageToPDFLib
                 int width = inputRect.Width;
                 int height = inputRect.Height;
 
-                double inputResX = (double)width / (double)height;
+                double inputAspect = (double)width / (double)height;
                 int drawingWidth = width;
                 int drawingHeight = height;
 
-                double imageResX = 0;
-                imageResX = (double)imageWidth / (double)imageHeight;
+                double imageAspect = 0;
+                imageAspect = (double)imageWidth / (double)imageHeight;
 
-                if (imageResX > inputResX)
+                if (imageAspect > inputAspect)
                 {
-                    drawingHeight = (int)(width / imageResX);
+                    drawingHeight = (int)(width / imageAspect);
                 }
                 else
                 {
-                    drawingWidth = (int)(imageResX * height);
+                    drawingWidth = (int)(imageAspect * height);
                 }
 
                 double xOffset = inputRect.X + 0.5 * (width - drawingWidth);
                 double yOffset = inputRect.Y + 0.5 * (height - drawingHeight);
-                System.Drawing.Rectangle drawing = new System.Drawing.Rectangle((int)xOffset, (int)yOffset, drawingWidth, (int)(drawingWidth / imageResX));
-
-                return drawing;
+                return new System.Drawing.Rectangle((int)xOffset, (int)yOffset, drawingWidth, (int)(drawingWidth / imageAspect));
             }
             catch (Exception ex)
             {
@@ -653,36 +650,34 @@ namespace ImageToPDFLib
                 int width = inputRect.Width;
                 int height = inputRect.Height;
 
-                double inputResX = (double)width / (double)height;
+                double inputAspect = (double)width / (double)height;
                 System.Drawing.Image img = image.Image;
                 int drawingWidth = width;
                 int drawingHeight = height;
 
-                double imageResX = 0;
+                double imageAspect = 0;
                 if (image.ImageRotation == Rotation.Rotate0 || image.ImageRotation == Rotation.Rotate180)
                 {
-                    imageResX = (double)img.Width / (double)img.Height;
+                    imageAspect = (double)img.Width / (double)img.Height;
                 }
                 else
                 {
-                    imageResX = (double)img.Height / (double)img.Width;
+                    imageAspect = (double)img.Height / (double)img.Width;
                 }
 
-                if (imageResX > inputResX)
+                if (imageAspect > inputAspect)
                 {
-                    drawingHeight = (int)(width / imageResX);
+                    drawingHeight = (int)(width / imageAspect);
                 }
                 else
                 {
-                    drawingWidth = (int)(imageResX * height);
+                    drawingWidth = (int)(imageAspect * height);
                 }
 
                 double xOffset = inputRect.X + 0.5 * (width - drawingWidth);
                 double yOffset = inputRect.Y + 0.5 * (height - drawingHeight);
                 img.Dispose();
-                System.Drawing.Rectangle drawing = new System.Drawing.Rectangle((int)xOffset, (int)yOffset, drawingWidth, (int)(drawingWidth / imageResX));
-
-                return drawing;
+                return new System.Drawing.Rectangle((int)xOffset, (int)yOffset, drawingWidth, (int)(drawingWidth / imageAspect));
             }
             catch (Exception ex)
             {
@@ -721,14 +716,12 @@ namespace ImageToPDFLib
 
         public static double PointToInch(double pointValue)
         {
-            double inch = pointValue / 72.0;
-            return inch;
+            return pointValue / 72.0;
         }
 
         public static double InchToPoint(double inchValue)
         {
-            double point = inchValue * 72.0;
-            return point;
+            return inchValue * 72.0;
         }
 
         /// <summary>
@@ -736,8 +729,7 @@ namespace ImageToPDFLib
         /// </summary>
         public static int ComputeResolutionForDPI(int dpi, double point)
         {
-            double pixValue = (point * dpi / 72.0);
-            return (int)(pixValue);
+            return (int)(point * dpi / 72.0);
         }
 
         #endregion Methods

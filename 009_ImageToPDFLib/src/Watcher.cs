@@ -65,7 +65,7 @@ namespace ImageToPDFLib
             {
                 Console.Write("\b" + rotations[x]);
                 Thread.Sleep(1000);
-                if (++x == 5) x = 0;
+                if (++x == rotations.Length) x = 0;
 
             }
         }
@@ -111,9 +111,9 @@ namespace ImageToPDFLib
                 AddFile(images, workFilename);
             }
 
-            ImageToPDFParameter ip = new ImageToPDFParameter();
+            ImageToPDFParameter parameter = new ImageToPDFParameter();
 
-            if (ImageToPDF.GeneratePDF(images, targetFilename, null, ip, true))
+            if (ImageToPDF.GeneratePDF(images, targetFilename, null, parameter, true))
             {
                 // The original keeps its dropped name; on a clash the current ticks are added
                 // before the extension.
@@ -134,7 +134,7 @@ namespace ImageToPDFLib
             if (!Directory.Exists(workPath)) Directory.CreateDirectory(workPath);
         }
 
-        private static void AddFile(SafeObservable<ImageToPDFLib.Model.ImageModel> Images, string filename)
+        private static void AddFile(SafeObservable<ImageToPDFLib.Model.ImageModel> images, string filename)
         {
             if (ImageUtilities.CheckFileFormat(filename))
             {
@@ -147,13 +147,13 @@ namespace ImageToPDFLib
                     var frames = tiffImage.GetFrameCount(System.Drawing.Imaging.FrameDimension.Page);
                     for (int frame = 0; frame < frames; frame++)
                     {
-                        Images.Add(new ImageToPDFLib.Model.TiffImageModel(filename, frame, frames));
+                        images.Add(new ImageToPDFLib.Model.TiffImageModel(filename, frame, frames));
                     }
                     tiffImage.Dispose();
                 }
                 else
                 {
-                    Images.DoAdd(new ImageToPDFLib.Model.ImageModel(filename));
+                    images.DoAdd(new ImageToPDFLib.Model.ImageModel(filename));
                 }
             }
             else

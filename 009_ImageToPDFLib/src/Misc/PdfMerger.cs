@@ -329,7 +329,6 @@ namespace ImageToPDFLib.Misc
             //keep a count of total no of pages in all documents combined.
             int totalPageCount = 0;
 
-            ArrayList filenameList = new ArrayList();
             int count = 0;
             Document doc = null;
             PdfCopy writer = null;
@@ -400,8 +399,6 @@ namespace ImageToPDFLib.Misc
                     // the case where it was not.
                     if (writer != null)
                     {
-                        string fileNameWithoutPath = Path.GetFileName(file);
-
                         //This assumes that we have found PDFs - otherwise there's no point adding pages from this PDF
                         var importedPage = writer.GetImportedPage(thisReader, currentPageNumber);
 
@@ -430,9 +427,9 @@ namespace ImageToPDFLib.Misc
                     // outlines from that format.
                     WriteXml(tempTocFilename, bookmarks);
                     using (
-                        TextReader tw = new StreamReader(tempTocFilename))
+                        TextReader tocReader = new StreamReader(tempTocFilename))
                     {
-                        writer.Outlines = SimpleBookmark.ImportFromXml(tw);
+                        writer.Outlines = SimpleBookmark.ImportFromXml(tocReader);
                     }
                 }
             }
