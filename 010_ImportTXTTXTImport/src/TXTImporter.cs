@@ -28,8 +28,7 @@ namespace ImportTXT.TXTImport
 
         private List<Item> ExtractItems(string[] lines, string dirpath)
         {
-            List<Item> result;
-            result = new List<Item>();
+            List<Item> result = new List<Item>();
             Item newItem = null;
             CurrentStep currentStep = CurrentStep.Name;
 
