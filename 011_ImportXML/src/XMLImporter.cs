@@ -110,12 +110,11 @@ namespace ImportXML
             CategoryItemViewModel insertedEntity = null;
             foreach (XElement child in elements)
             {
-                CategoryItemViewModel category = new CategoryItemViewModel()
+                insertedEntity = new CategoryItemViewModel()
                 {
                     DisplayName = child.Attribute("name").Value,
                     Parent = parent,
                 };
-                insertedEntity = category;
                 insertedEntity.Desc =
                     child.Attribute("desc") != null ? child.Attribute("desc").Value : "该分类没有描述";
                 insertedEntity.LogoBytes =
@@ -140,7 +139,7 @@ namespace ImportXML
                                     {
                                         insertedEntity.Items = new List<Item>();
                                     }
-                                    Item temp = new Item()
+                                    Item newItem = new Item()
                                     {
                                         Name = item.Attribute("name").Value,
                                         Desc = item.Attribute("desc") != null ? item.Attribute("desc").Value : null,
@@ -148,21 +147,21 @@ namespace ImportXML
                                     };
                                     if (item.Attribute("content") != null)
                                     {
-                                        temp.Body = item.Attribute("content").Value;
+                                        newItem.Body = item.Attribute("content").Value;
                                     }
                                     else if (item.Attribute("file") != null)
                                     {
                                         string fpath = dirpath + "\\" + item.Attribute("file").Value;
                                         if (File.Exists(fpath))
                                         {
-                                            temp.Body = File.ReadAllText(fpath);
+                                            newItem.Body = File.ReadAllText(fpath);
                                         }
                                         else
                                         {
-                                            temp.Body = "";
+                                            newItem.Body = "";
                                         }
                                     }
-                                    insertedEntity.Items.Add(temp);
+                                    insertedEntity.Items.Add(newItem);
                                     KnownItemsCount++;
                                 }
                                 else
