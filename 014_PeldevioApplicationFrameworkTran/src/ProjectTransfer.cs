@@ -97,12 +97,12 @@ namespace Peldevio.ApplicationFramework.Transfer
 
         protected virtual Dictionary<string, string> LoadProjectTransferConfirmDictionary()
         {
-            Dictionary<string, string> confirmDictonary = new Dictionary<string, string>();
+            Dictionary<string, string> confirmDictionary = new Dictionary<string, string>();
 
             // Without the file, the confirm list is empty and only "Project Files" root files are
             // offered for keeping.
             if (!File.Exists(ProjectTransferConfirmListPath))
-                return confirmDictonary;
+                return confirmDictionary;
 
             var projectTransferConfirmFile = XElement.Load(ProjectTransferConfirmListPath);
 
@@ -121,10 +121,10 @@ namespace Peldevio.ApplicationFramework.Transfer
             {
                 // A FileName that appears twice throws ArgumentException, so loading the list
                 // fails.
-                confirmDictonary.Add(projectTransferConfirmInfo.FileName, projectTransferConfirmInfo.Description);
+                confirmDictionary.Add(projectTransferConfirmInfo.FileName, projectTransferConfirmInfo.Description);
             }
 
-            return confirmDictonary;
+            return confirmDictionary;
 
         }
 
@@ -1230,7 +1230,7 @@ namespace Peldevio.ApplicationFramework.Transfer
             commandParser.AddNode(commandParser.RootNode, CommandEnum.SetDefaultIME.ToString(), "DefaultIME", KeyboardLayoutHkl);
         }
 
-        protected virtual void AddFontLinkData(CommandParser commandParser, IKeyboardLayoutInfo keyboardLayourInfo)
+        protected virtual void AddFontLinkData(CommandParser commandParser, IKeyboardLayoutInfo keyboardLayoutInfo)
         {
         }
 
@@ -2042,7 +2042,7 @@ namespace Peldevio.ApplicationFramework.Transfer
 
         private void SetTargetIP(TargetDescription.TerminalInfo terminalInfo)
         {
-            ICommunicationTask communicationTask = new SetTargetIPSettings(Address, terminalInfo, 9999, 9996, 10000);
+            ICommunicationTask communicationTask = new SetTargetIPSettings(Address, terminalInfo, m_UdpSendPort, 9996, 10000);
             communicationTask.CommunicationTaskFinnished += OnSetTargetIPSettingsFinnished;
             StartCommunicationTask(communicationTask);
         }
@@ -2335,15 +2335,12 @@ namespace Peldevio.ApplicationFramework.Transfer
         protected static XmlElement AddDirectoryInfo(CommandParser
  commandParser, string targetPath)
         {
-            XmlElement folderElement = commandParser.AddNode(CommandEnum.GetFileTimeCollection.ToString(), "Name", CommandEnum.GetFileTimeCollection.ToString(), "Folder", "Name", targetPath, false);
-
-            return folderElement;
+            return commandParser.AddNode(CommandEnum.GetFileTimeCollection.ToString(), "Name", CommandEnum.GetFileTimeCollection.ToString(), "Folder", "Name", targetPath, false);
         }
 
         protected XmlElement GetFolderElement(string targetPath)
         {
-            XmlElement serverElement = m_TerminalInfo.GetNode("Folder", "Name", targetPath, false);
-            return serverElement;
+            return m_TerminalInfo.GetNode("Folder", "Name", targetPath, false);
         }
 
         private static string GetRelativeFolderPath(string path, string rootPath, bool isPathWithFile)
@@ -2377,9 +2374,7 @@ namespace Peldevio.ApplicationFramework.Transfer
             // match the path's leading part exactly, including letter case and any trailing slash.
             path.CopyTo(rootPath.Length + 1, relativeFilePartAsChars, 0, relativeFilePartLength);
 
-            string relativePath = new string(relativeFilePartAsChars);
-
-            return relativePath;
+            return new string(relativeFilePartAsChars);
         }
 
         protected string GetRelativeFolderPathToPCFile(string filePath)

@@ -48,9 +48,9 @@ namespace Peldevio.ApplicationFramework.Transfer.Transfer.CommunicationTasks
         {
             // Each tracked finished handler is unsubscribed and the list cleared, so the task
             // holds no references to its subscribers afterwards.
-            foreach (EventHandler<CommunicationTaskFinnishedEventArgs> WeakCommunicationTaskFinnishedDlg in m_CommunicationTaskFinnishedEvents)
+            foreach (EventHandler<CommunicationTaskFinnishedEventArgs> finishedHandler in m_CommunicationTaskFinnishedEvents)
             {
-                m_CommunicationTaskFinnished -= WeakCommunicationTaskFinnishedDlg;
+                m_CommunicationTaskFinnished -= finishedHandler;
             }
             m_CommunicationTaskFinnishedEvents.Clear();
 

@@ -23,7 +23,7 @@ namespace Peldevio.ApplicationFramework.Transfer.Transfer.CommunicationTasks
         /// Per-byte allowance added to the 60 s base when sizing a file send; 0.005 ms/byte adds
         /// about 5 s per MB.
         /// </summary>
-        private const double sendTimoutMillisecondsPerByte = 0.005;
+        private const double sendTimeoutMillisecondsPerByte = 0.005;
 
         /// <summary>
         /// Fallback timeout, used for the TransferReady command and whenever the size-based timeout
@@ -148,17 +148,16 @@ namespace Peldevio.ApplicationFramework.Transfer.Transfer.CommunicationTasks
         
         private void SendFirstTransferObject()
         {
-            ITransferObject tansferObject = null;
-            tansferObject = FirstTransferObject();
+            ITransferObject transferObject = FirstTransferObject();
 
-            if (tansferObject == null)
+            if (transferObject == null)
             {
                 SendTransferReady();
                 return;
             }
 
             m_IsSendingFiles = true;
-            SendFile(tansferObject);
+            SendFile(transferObject);
         }
 
         //====================================================================
@@ -276,7 +275,7 @@ namespace Peldevio.ApplicationFramework.Transfer.Transfer.CommunicationTasks
                 FileInfo fileInfo = new FileInfo(file);
                 long fileSize = fileInfo.Length;
 
-                double timeoutPerByte = sendTimoutMillisecondsPerByte;
+                double timeoutPerByte = sendTimeoutMillisecondsPerByte;
 
                 // Fixed base allowance of 60 s added to every file, so even empty files get a full
                 // minute.

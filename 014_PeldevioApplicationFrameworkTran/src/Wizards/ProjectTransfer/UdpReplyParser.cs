@@ -40,7 +40,7 @@ namespace Peldevio.ApplicationFramework.Transfer.Wizards.ProjectTransfer
 							{
 								// When a brand is reported, show it together with the terminal name
 								// as the terminal type.
-								terminalData.TerminalType = string.Format("{0} ({1})", GetValueFromReply(commands, "terminal"), terminalData.Brand); ;
+								terminalData.TerminalType = string.Format("{0} ({1})", GetValueFromReply(commands, "terminal"), terminalData.Brand);
 							}
 							else
 							{
