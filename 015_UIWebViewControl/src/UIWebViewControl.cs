@@ -278,7 +278,7 @@ namespace UIWebViewControl
                     }
                 }
             }
-            return retVal; ;
+            return retVal;
         }
 
         /// <summary>
@@ -554,10 +554,10 @@ namespace UIWebViewControl
 
                 // Setup preferences
                 IWebPreferences webPreferences = new WebPreferencesClass();
-                IWebPreferences webPreferences2 = webPreferences.standardPreferences();
-                webPreferences2.setCacheModel(WebCacheModel.WebCacheModelPrimaryWebBrowser);
-                webPreferences2.setTabsToLinks(1);
-                webPreferences2.setLocalResourceStoragePath(pathToResources);
+                IWebPreferences standardPreferences = webPreferences.standardPreferences();
+                standardPreferences.setCacheModel(WebCacheModel.WebCacheModelPrimaryWebBrowser);
+                standardPreferences.setTabsToLinks(1);
+                standardPreferences.setLocalResourceStoragePath(pathToResources);
 
                 // Set parent window
                 webkitView.setHostWindow(Convert.ToUInt32(handlePtr.ToInt32()));
@@ -768,12 +768,12 @@ namespace UIWebViewControl
         /// <summary>
         /// Sets the proxy server
         /// </summary>
-        public void SetProxyServer(string proxServer, string proxyPort)
+        public void SetProxyServer(string proxyServer, string proxyPort)
         {
-            WebNetworkManager r = new WebNetworkManager();
+            WebNetworkManager networkManager = new WebNetworkManager();
             // The two parts are joined as given, so any separator has to be in one of the
             // arguments.
-            r.setProxyServer(proxServer + proxyPort);
+            networkManager.setProxyServer(proxyServer + proxyPort);
 
         }
     }
