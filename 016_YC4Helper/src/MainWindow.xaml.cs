@@ -42,7 +42,7 @@ namespace YC4Helper
             DocsSource = ReadXMLHelper.LoadXML("Helper/HelpDoc.xml");
             // The tree binds to this same collection, so FindDocument results are the bound
             // objects and setting their flags moves the tree.
-            DicItemList.ItemsSource = DocsSource;
+            DocItemList.ItemsSource = DocsSource;
         }
 
         private void ItemPanel_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)

@@ -11,7 +11,7 @@ namespace YC4Helper
         {
             string xmlpath = @"d:\website.xml";
 
-            XElement categrories =
+            XElement categories =
                 new XElement("Categories",
                              new XElement("DocItem",
                                   new XAttribute("LinkUrl", "http://www.personal-site.example"),
@@ -35,7 +35,7 @@ namespace YC4Helper
                              );
 
             // Save overwrites any existing file at this path.
-            categrories.Save(xmlpath);
+            categories.Save(xmlpath);
         }
         //定义一个静态方法，加载路径下的内容到ObservableCollection<DocItemViewModel>里面
         public static ObservableCollection<DocItemViewModel> LoadXML(string path)
