@@ -354,7 +354,7 @@ namespace ImageToPDFLib
 
                                 double pageWidth = (double)page.Width;
                                 double pageHeight = (double)page.Height;
-                
+
                                 // E.g. a 595 pt page with 2 columns: each cell is 297.5 wide and
                                 // column 1 starts at 297.5.
                                 double left = c * (pageWidth / param.Columns);

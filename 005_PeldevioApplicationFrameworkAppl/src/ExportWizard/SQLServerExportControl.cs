@@ -162,7 +162,7 @@ namespace Peldevio.ApplicationFramework.Applications.DatabaseViewer.ExportWizard
             {
                 // Columns are added in the same order as the DataTable's columns, because
                 // SqlBulkCopy maps columns by ordinal when no mappings are given.
-                Column column = new Column(table, originalColumn.ColumnName);                
+                Column column = new Column(table, originalColumn.ColumnName);
                 column.DataType = GetDataType(originalColumn.DataType.ToString());
                 table.Columns.Add(column);
             }
